@@ -1,0 +1,13 @@
+namespace Zenritro.ZENLELIX.Business.ModelCP2
+{
+    [System.Serializable]
+    public enum TestSetDeliveryState
+    {
+        /// <summary>
+        /// Unknown is 0, so an uninitialised state is neither OK nor Error.
+        /// </summary>
+        Unknown,
+        OK,
+        Error
+    }
+}

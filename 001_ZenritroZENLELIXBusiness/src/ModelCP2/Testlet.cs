@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Zenritro.ZENLELIX.Business.ModelCP2.Attributes;
+using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
+
+namespace Zenritro.ZENLELIX.Business.ModelCP2
+{
+    [SerializeClassToNode()]
+    public class Testlet : PersistentObject, IUniqueIdentifiedObject
+    {
+        /// <summary>Unique Identifier of the object</summary>
+        /// <see cref="Zenritro.ZENLELIX.Business.ModelCP2.IUniqueIdentifiedObject.Guid"/>
+        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
+        public System.Guid Guid { get; set; }
+        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public TimeSpan Duration { get; set; }
+        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public int Difficulity { get; set; }
+        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public TimeSpan Break { get; set; }
+        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public int Level1 { get; set; }
+        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public int Level2 { get; set; }
+        // this is calculating data only, so don't be serialized
+        private bool m_isOpened { get; set; }
+        [SerializeTo(ReflectionSerializationFormat.Test)]
+        public DateTime? ShowOn { get; set; }
+        /// <summary>
+        /// Sum of points in all tasks in this testlet
+        /// </summary>
+        public decimal Points
+        {
+            get
+            {
+                decimal points = 0;
+                foreach (TestTask task in TestTasks)
+                {
+                    points += task.Points;
+                }
+                return points;
+            }
+        }
+        /// <summary>
+        /// Sum of maximal points in all tasks (excluding tasks of type open).
+        /// </summary>
+        public decimal TotalPoints
+        {
+            get
+            {
+                decimal totalPoints = 0;
+                foreach (TestTask task in TestTasks)
+                {
+                    if (task.Type != TestTaskType.Open)
+                    {
+                        totalPoints += task.TotalPoints;
+                    }
+                }
+                return totalPoints;
+            }
+        }
+        [SerializeToNode(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test, BackReferencePropertyName = "Testlet")]
+        public IList<TestTask> TestTasks { get; private set; }
+        [SerializeToNode(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test, BackReferencePropertyName = "ParentTestlet")]
+        public IList<Testlet> Testlets { get; private set; }
+        public Stopwatch Elapsed { get; private set; }
+        public Test Test { get; set; }
+        public Testlet ParentTestlet { get; set; }
+
+        public Testlet()
+        {
+            Testlets = new List<Testlet>(3);
+            TestTasks = new List<TestTask>();
+            Elapsed = new Stopwatch();
+        }
+
+        [Obsolete("Do not use this method. Incorrect usage can mess up CAT evaluation. Use ITestProxy.OpenNextTestlet() instead")]
+        public Testlet GetNextTestlet()
+        {
+            if (Testlets == null || Testlets.Count == 0)
+            {
+                return null;
+            }
+
+            foreach (Testlet testlet in Testlets)
+            {
+                if (testlet.m_isOpened)
+                {
+                    return testlet;
+                }
+            }
+
+            int level = (int)((Points / TotalPoints) * 100);
+            int priority = Difficulity;
+            if (level < Level1 && Level1 != 0)
+            {
+                priority--;
+            }
+            else if (level > Level2 && Level2 != 0)
+            {
+                priority++;
+            }
+
+            foreach (Testlet testlet in Testlets)
+            {
+                if (testlet.Difficulity == priority)
+                {
+                    testlet.m_isOpened = true;
+                    return testlet;
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters
+{
+    public class TaskData
+    {
+        private string json;
+
+        public string Json
+        {
+            get { return json; }
+            set { json = value; }
+        }
+    }
+}

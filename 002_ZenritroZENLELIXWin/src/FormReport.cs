@@ -1,0 +1,288 @@
+#region
+
+using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Zenritro.ZENLELIX.Business.Model;
+using Zenritro.ZENLELIX.Win.Properties;
+
+#endregion
+
+namespace Zenritro.ZENLELIX.Win
+{
+    public partial class FormReport : BaseForm
+    {
+        #region Constants
+
+        private const string GreenColor = "#6AFF7D";
+        private const string GreenBackColor = "#B7FFC0";
+        private const string RedColor = "#FF4F4F";
+        private const string RedBackColor = "#FF8C8C";
+        private const string WhiteColor = "white";
+        private const int MaxQuestionsPerRow = 13;
+
+        #endregion
+
+        #region Fields
+
+        private readonly Test m_test;
+
+        private readonly IList<string> m_images = new List<string>();
+
+        private readonly Regex m_regex = new Regex(Resources.StudentReportTemplateQuestionList);
+
+        private string m_body;
+
+        #endregion
+
+        #region Constructor
+
+        public FormReport(Test test)
+        {
+            m_test = test;
+            m_body = Resources.StudentReportTemplate;
+            m_body = FillTemplate(m_body);
+
+            InitializeComponent();
+        }
+
+        #endregion
+
+        #region Event Handling
+
+        private void HandleFormLoad(object sender, EventArgs e)
+        {
+            // Init form
+            if (m_test.Elapsed.Elapsed >= m_test.Duration)
+            {
+                ShowReport();
+                return;
+            }
+            panelTimer.Visible = true;
+            m_timerEllapsed.Enabled = true;
+        }
+
+        private void HandleTimerTick(object sender, EventArgs e)
+        {
+            TimeSpan remaining = m_test.Duration - m_test.Elapsed.Elapsed;
+            if (remaining.TotalSeconds <= 0)
+            {
+                ShowReport();
+                return;
+            }
+            labelTimerTitle.Visible = labelTimer.Visible = true;
+            labelTimer.Text = string.Format(Resources.StudentReport_Time, remaining.Minutes, remaining.Seconds);
+        }
+
+        private void ShowReport()
+        {
+            m_test.Elapsed.Stop();
+            m_timerEllapsed.Enabled = false;
+            panelTimer.Visible = false;
+            webBrowserReport.Visible = true;
+            buttomClose.Visible = buttomClose.Enabled = true;
+            webBrowserReport.DocumentText = m_body;
+            webBrowserReport.Focus();
+        }
+
+        #endregion
+
+        #region Methods
+
+        private string FillTemplate(string body)
+        {
+            int m_correctCount = GetCorrectCount();
+            int m_wrongCount = m_test.TestQuestions.Count - m_correctCount;
+            body = FillCount(body, Resources.StudentReportTemplateCorrectAnswers, m_correctCount);
+            body = FillCount(body, Resources.StudentReportTemplateIncorrectAnswers, m_wrongCount);
+
+            body = FillCategory(body, Resources.StudentReportTemplateCategoryList);
+            body = FillQuestion(body, Resources.StudentReport_QuestionList, Resources.StudentReportTemplateQuestionList);
+            return body;
+        }
+
+        private string FillCategory(string body, string replacement)
+        {
+            IList<string> categories = GetCategories();
+            StringBuilder sb = new StringBuilder();
+            if (categories.Count > 1)
+            {
+                sb.Append(Resources.FormReport_BrowserTag);
+                foreach (string category in categories)
+                    sb.AppendFormat(Resources.FormReport_BrowserHead, 100/categories.Count, category);
+                sb.Append(Resources.FormReport_BrowserTableBody);
+                foreach (string category in categories)
+                {
+                    sb.AppendFormat(Resources.FormReport_BrowserBody, 100/categories.Count,
+                        CategoryLabel(category));
+                }
+                sb.Append(Resources.FormReport_BrowserCategoryTableFooter);
+            }
+            body = body.Replace(replacement, sb.ToString());
+            return body;
+        }
+
+        private string CategoryLabel(string category)
+        {
+            int total = m_test.TestQuestions.FindAll(x => x.Question.Category.Name.Equals(category)).Count;
+            int correct =
+                m_test.TestQuestions.FindAll(x => x.Question.Category.Name.Equals(category) && x.IsCorrect).Count;
+            return correct + Resources.FormReport_BrowserCategoryDelim + (total - correct);
+        }
+
+        private IList<string> GetCategories()
+        {
+            IList<string> categories = new List<string>();
+            m_test.TestQuestions.ForEach(delegate(TestQuestion item)
+            {
+                try
+                {
+                    if (!categories.Contains(item.Question.Category.Name))
+                        categories.Add(item.Question.Category.Name);
+                }
+                catch
+                {
+                }
+            });
+            return categories;
+        }
+
+        private int GetCorrectCount()
+        {
+            return m_test.TestQuestions.FindAll(delegate(TestQuestion item) { return item.IsCorrect; }).Count;
+        }
+
+        private string FillCount(String body, String replacement, Object count)
+        {
+            return body.Replace(replacement, count.ToString());
+        }
+
+        private string FillQuestion(string body, string replacement, string question)
+        {
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < m_test.TestQuestions.Count; i++)
+            {
+                string q = question;
+                q = FillQuestionTable(q, i, Resources.StudentReportTemplateQuestionListNum);
+                q = FillQuestionListWrap(q, m_test.TestQuestions[i], Resources.StudentReport_TestQuestionWrap);
+
+                sb.Append(q);
+            }
+            body = body.Replace(replacement, sb.ToString());
+            return body;
+        }
+
+        private string FillQuestionTable(string body, int start, string replacement)
+        {
+            StringBuilder table = new StringBuilder(Resources.FormReport_BrowserQuestionTableHead);
+            int total = m_test.TestQuestions.Count;
+            int rows = (total/MaxQuestionsPerRow > 0) ? MaxQuestionsPerRow : total;
+            int columns = (total/MaxQuestionsPerRow) + 1;
+            for (int i = 0; i < rows; i++)
+            {
+                table.Append(Resources.FormReport_BrowserQuestionTableRow);
+                for (int j = 0; j < columns; j++)
+                {
+                    int idx = j*MaxQuestionsPerRow + i;
+                    if (idx < total)
+                    {
+                        TestQuestion q = m_test.TestQuestions[idx];
+                        table.AppendFormat(Resources.FormReport_BrowserQuestionTableBody,
+                            70/columns, GetCellBackgroundColor(q, (idx == start)),
+                            (idx == start) ? Resources.FormReport_BrowserLeftMostBorder : Resources.FormReport_BrowserBorder,
+                            string.Format(Resources.FormReport_BrowserQuestionLink, idx, q.Number),
+                            30/columns);
+                    }
+                    else
+                    {
+                        table.AppendFormat(Resources.FormReport_BrowserNoQuestionTableBody, 70/columns, 30/columns);
+                    }
+                }
+                table.Append(Resources.FormReport_BrowserTableTR);
+            }
+            table.Append(Resources.FormReport_BrowserTableFooter);
+            body = body.Replace(replacement, table.ToString());
+            return body;
+        }
+
+        private string GetCellBackgroundColor(TestQuestion question, bool isStart)
+        {
+            if (!question.IsCorrect)
+            {
+                return isStart ? RedColor : RedBackColor;
+            }
+            return isStart ? GreenColor : GreenBackColor;
+        }
+
+        private string FillQuestionListWrap(string body, TestQuestion question, string replacement)
+        {
+            string END = Resources.FormReport_BrowserSpan;
+            StringBuilder sb = new StringBuilder(Resources.FormReport_BrowserSingleQuestionTableHead);
+            sb.AppendFormat(END, Resources.StudentReportTemplateQuestionLine + question.Number);
+            if (!string.IsNullOrEmpty(question.Question.Description))
+                sb.AppendFormat(END, question.Question.Description);
+            if (!string.IsNullOrEmpty(question.Question.Text))
+                sb.AppendFormat(END, question.Question.Text);
+
+            if (null != question.Question.Image)
+            {
+                string temp = Path.GetTempFileName();
+                m_images.Add(temp);
+                question.Question.Image.Save(temp, ImageFormat.Png);
+                sb.AppendFormat(Resources.FormReport_BrowserSingleQuestionImage,
+                    Resources.FormReport_BrowserQuestionImageFormat + temp +
+                    Resources.FormReport_BrowserQuestionImageFormatSpacer + question.Question.Text + Resources.FormReport_BrowserQuestionImageFormatEnd
+                    );
+            }
+            sb.Append(Resources.FormReport_BrowserTableFooter);
+            sb.Append(Resources.FormReport_BrowserSingleQuestionTableBody);
+            foreach (TestAnswer answer in question.TestAnswers)
+            {
+                bool correctAnswer = Convert.ToBoolean(answer.Answer.CorrectValue);
+                bool answered = Convert.ToBoolean(answer.AnsweredValue);
+                sb.Append(string.Format(Resources.FormReport_BrowserSingleQuestionList, GetAnswerSpan(correctAnswer, answered), Convert.ToChar(answer.Number + 65 - 1),
+                                        correctAnswer ? GreenColor : WhiteColor, answer.Answer.Text));
+            }
+            sb.Append(Resources.FormReport_BrowserTableFooter);
+            body = body.Replace(replacement, sb.ToString());
+            return body;
+        }
+
+        private string GetAnswerSpan(bool correct, bool answered)
+        {
+            if (!answered) return WhiteColor;
+            return !correct ? RedColor : GreenColor;
+        }
+
+        private void DeleteImages()
+        {
+            try
+            {
+                foreach (string temp in m_images)
+                {
+                    File.Delete(temp);
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+        }
+
+        private void HandleButtonClick(object sender, EventArgs e)
+        {
+            if (DialogResult.Yes != AppMessageBox.Show(this, Resources.MSG_ConfirmCloseReport, Resources.MSG_ConfirmCloseReport_Title, MessageBoxButtons.YesNo,
+                                                MessageBoxIcon.Question, MessageBoxDefaultButton.Button2))
+                return;
+            DeleteImages();
+            DialogResult = DialogResult.OK;
+            CloseForm();
+        }
+
+        #endregion
+    }
+}
