@@ -11,6 +11,29 @@ namespace Zenritro.ZENLELIX.Business
 {
     public class AppContext
     {
+        public static readonly string EMPTY = string.Empty;
+
+        /// <summary>
+        /// Keys of the program's appSettings.
+        /// </summary>
+        public static class ID_SP
+        {
+            public const string LANGUAGE = "Language";
+            public const string TIMEOUT_LOW = "TimeoutLow";
+            public const string TIMEOUT_NORMAL = "TimeoutNormal";
+            public const string TIMEOUT_HIGH = "TimeoutHigh";
+            public const string DATA_SERVICE_URL = "DataServiceUrl";
+            public const string REPOSITORY_FOLDER = "RepositoryFolder";
+            public const string DELIVERY_FOLDER = "DeliveryFolder";
+            public const string IN_PROCESS_FOLDER = "InProcessFolder";
+            public const string TEST_STATIONS_FILE_NAME = "TestStationsFileName";
+            public const string PC_ACCESSORIES_REPORT_FILE_NAME = "PCAccessoriesReportFileName";
+            public const string BATCH_DOWNLOAD_TARGET_FOLDER = "BatchDownloadTargetFolder";
+            public const string TRY_TO_LOAD_INCOMPATIBLE_TESTS = "TryToLoadIncompatibleTests";
+            public const string GET_SYSTEM_WEB_PROXY = "GetSystemWebProxy";
+            public const string DEFAULT_CREDENTIALS = "DefaultCredentials";
+        }
+
         #region Singleton
         private static class NestedContext
         {
@@ -174,7 +197,8 @@ namespace Zenritro.ZENLELIX.Business
         {
             get
             {
-                var location = Assembly.GetEntryAssembly().Location;
+                // a host without an entry assembly (another application domain) gets the library's folder
+                var location = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
                 return location;
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Drawing;
-using Zenritro.ZENLELIX.Business.Resources;
 
 namespace Zenritro.ZENLELIX.Business
 {

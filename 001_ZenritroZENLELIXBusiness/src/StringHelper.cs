@@ -162,7 +162,7 @@ namespace Zenritro.ZENLELIX.Business
             return Encryption.VerifyHashString(input, hashed, algorithm);
         }
 
-        public static bool AreEqual(object strA, object strB, bool ignoreCase = false, bool ignoreDiacritic = false)
+        public static bool AreEqual(this object strA, object strB, bool ignoreCase = false, bool ignoreDiacritic = false)
         {
             if ((!(strA is string)) || (!(strB is string)))
                 return false;

@@ -1,3 +1,7 @@
+using System;
+using Zenritro.ZENLELIX.Business.ModelCP2;
+using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test;
+
 namespace Zenritro.ZENLELIX.Business
 {
     /// <summary>
@@ -27,4 +31,40 @@ namespace Zenritro.ZENLELIX.Business
     /// <param name="sender">Odesílatel události.</param>
     /// <param name="e">Informace o události</param>
     public delegate void TestletEndedDelegate(object sender, TestletEndedEventArgs e);
+
+    /// <summary>
+    /// The time of the test is over.
+    /// </summary>
+    public class TestExpiredEventArgs : EventArgs
+    {
+        public static new readonly TestExpiredEventArgs Empty = new TestExpiredEventArgs();
+    }
+
+    /// <summary>
+    /// The time of the current testlet is over.
+    /// </summary>
+    public class TestletExpiredEventArgs : EventArgs
+    {
+        public static new readonly TestletExpiredEventArgs Empty = new TestletExpiredEventArgs();
+    }
+
+    /// <summary>
+    /// A testlet was opened.
+    /// </summary>
+    public class TestletOpenedEventArgs : TestletEventArgs
+    {
+        public TestletOpenedEventArgs(Testlet testlet) : base(testlet)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The user handed in a testlet.
+    /// </summary>
+    public class TestletEndedEventArgs : TestletEventArgs
+    {
+        public TestletEndedEventArgs(Testlet testlet) : base(testlet)
+        {
+        }
+    }
 }

@@ -27,7 +27,7 @@ namespace Zenritro.ZENLELIX.Business.Helpers
 
         private static string ToOrdinalNumberEn(int grade)
         {
-            return String.Format("{0} grade", GetOrdinal(grade));
+            return String.Format("{0}{1} grade", grade, GetOrdinal(grade));
         }
 
         private static string GetOrdinal(int number)

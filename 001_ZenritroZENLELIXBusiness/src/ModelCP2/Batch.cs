@@ -6,11 +6,8 @@ using System.Xml;
 using Zenritro.ZENLELIX.Business.Helpers;
 using Zenritro.ZENLELIX.Business.ModelCP2.Attributes;
 using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
-using Zenritro.ZENLELIX.Business.ModelCP2.SynchronizationContracts;
-using Zenritro.ZENLELIX.Business.Service.DataServices;
 using Zenritro.ZENLELIX.Business.Service.TestSetManager;
 using Zenritro.ZENLELIX.Business.Utility;
-using Zenritro.ZENLELIX.Business.Utility.Interfaces;
 using Zenritro.ZENLELIX.Win.Code.TestLoader;
 
 namespace Zenritro.ZENLELIX.Business.ModelCP2
@@ -30,49 +27,49 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         private IList<Resource> _resources;
         private string _resourcesPassword;
 
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public Guid Guid
         {
             get { return _guid; }
             set { _guid = value; }
         }
 
-        [SerializeTo(ReflectionSerializationFormat.Batch)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch)]
         public string Redizo
         {
             get { return _redizo; }
             set { _redizo = value; }
         }
 
-        [SerializeTo(ReflectionSerializationFormat.Batch)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch)]
         public long TestCampaignContainerId
         {
             get { return _testCampaignContainerId; }
             set { _testCampaignContainerId = value; }
         }
 
-        [SerializeTo(ReflectionSerializationFormat.Batch)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch)]
         public string TestCampaignContainerName
         {
             get { return _testCampaignContainerName; }
             set { _testCampaignContainerName = value; }
         }
 
-        [SerializeTo(ReflectionSerializationFormat.Batch)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch)]
         public TestCampaignContainerType? TestCampaignContainerType
         {
             get { return _testCampaignContainerType; }
             set { _testCampaignContainerType = value; }
         }
 
-        [SerializeTo(ReflectionSerializationFormat.Batch)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch)]
         public DateTime? Generated
         {
             get { return _generated; }
             set { _generated = value; }
         }
 
-        [SerializeTo(ReflectionSerializationFormat.Batch)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch)]
         public long MediaResourceGroupId
         {
             get { return _mediaResourceGroupId; }

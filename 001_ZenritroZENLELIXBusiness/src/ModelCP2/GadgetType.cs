@@ -22,6 +22,10 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         WebClient,
         WinRT,
         Android,
-        iOS
+        iOS,
+        /// <summary>
+        /// A program that runs beside the test.
+        /// </summary>
+        BinaryProcess
     }
 }

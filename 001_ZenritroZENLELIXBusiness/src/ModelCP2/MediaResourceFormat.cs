@@ -51,6 +51,14 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         /// <summary>
         /// Jiný typ multimédií.
         /// </summary>
-        Other = 8
+        Other = 8,
+        /// <summary>
+        /// Formats of embedded content: Flash, Silverlight, HTML, JavaScript and PDF.
+        /// </summary>
+        Flash = 9,
+        SilverLight = 10,
+        HTML = 11,
+        JS = 12,
+        PDF = 13
     }
 }

@@ -8,7 +8,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
     {
         private int _dpi;
 
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public int Dpi
         {
             get { return _dpi; }
@@ -17,7 +17,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
 
         private int _width;
 
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public int Width
         {
             get { return _width; }
@@ -26,7 +26,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
 
         private int _height;
 
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public int Height
         {
             get { return _height; }

@@ -631,7 +631,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
 
         private string FindTag(string header, string tagName)
         {
-            var startTag = tagName + "=\"";
+            var startTag = tagName + "=";
             var indx = header.IndexOf(startTag);
             char delimiter;
             var builder = new StringBuilder();

@@ -265,7 +265,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
             }
             catch (Exception ex)
             {
-                LogManager.ErrorFormat(ex, "Failure during loading resources from file. Message: {0}.", new object[0]);
+                LogManager.ErrorFormat(ex, "Failure during loading resources from file. Message: {0}.", ex.Message);
             }
             return returnValue;
         }

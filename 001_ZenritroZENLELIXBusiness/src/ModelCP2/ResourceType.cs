@@ -14,6 +14,10 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         Audio,
         Text,
         File,
-        Javascript
+        Javascript,
+        /// <summary>
+        /// A whole test given as a document.
+        /// </summary>
+        Test
     }
 }

@@ -15,7 +15,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
     public class TestInterruption : PersistentObject
     {
         private Guid _testTaskGuid;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public Guid TestTaskGuid
         {
             get { return _testTaskGuid; }
@@ -23,14 +23,14 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         }
 
         private DateTime _timeStamp;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public DateTime TimeStamp
         {
             get { return _timeStamp; }
             set { _timeStamp = value; }
         }
         private TestInterruptionType _interruptionType;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public TestInterruptionType InterruptionType
         {
             get { return _interruptionType; }

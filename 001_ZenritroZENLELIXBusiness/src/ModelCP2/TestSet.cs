@@ -154,7 +154,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
                 && testTask.Task.ResourcePost.Type == ResourceType.Javascript
                 && !string.IsNullOrEmpty(testTask.Task.ResourcePost.Metadata))
             {
-                JavascriptTaskMetadata metadata = JavascriptTaskMetadataParser.Parse(testTask.Task.ResourcePost.Metadata);
+                JavascriptResourceInfo metadata = JavascriptTaskMetadataParser.Parse(testTask.Task.ResourcePost.Metadata);
 
                 testTask.Task.ResourcePost.JsResources = AssignResourcesJsResourceChecked(resourceList, metadata.ResourceIds, resourceDoesNotExistsMessage);
             }
@@ -408,6 +408,11 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         private static readonly string DeliveryState_ATTR = "DeliveryState";
         private static readonly string DeliveryErrorState_ATTR = "DeliveryErrorState";
 
+        /// <summary>
+        /// Attribute of the test set element that holds the test set's name.
+        /// </summary>
+        public const string ATTRIBUTE_TEST_NAME = "Name";
+
         public TestSet()
         {
             Tests = new List<Test>();
@@ -485,6 +490,17 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         public class TestSetXmlHeader
         {
             public static readonly TestSetXmlHeader Empty = new TestSetXmlHeader();
+
+            /// <summary>
+            /// Element and attribute names of a test campaign's info file.
+            /// </summary>
+            public const string TAG_TestCampaignContainerInfo = "TestCampaignContainerInfo";
+            public const string ATTR_TestCampaignContainerId = "Id";
+            public const string ATTR_TestCampaignContainerName = "Name";
+            public const string ATTR_TestCampaignContainerType = "Type";
+            public const string ATTR_DateGenerated = "DateGenerated";
+            public const string ATTR_DateImported = "DateImported";
+            public const string ATTR_DateModified = "DateModified";
             public static readonly Version VersionZero = new Version();
 
             public TestSetXmlHeader()

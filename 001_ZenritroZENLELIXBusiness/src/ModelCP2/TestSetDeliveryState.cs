@@ -8,6 +8,10 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         /// </summary>
         Unknown,
         OK,
-        Error
+        Error,
+        /// <summary>
+        /// The results were sent to the test server.
+        /// </summary>
+        Sent
     }
 }

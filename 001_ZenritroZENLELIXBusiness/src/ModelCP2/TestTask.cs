@@ -9,7 +9,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
     public class TestTask : PersistentNamedObject, IUniqueIdentifiedObject
     {
         private Guid _guid;
-        [SerializeTo(ReflectionSerializationFormat.Batch
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch
             | ReflectionSerializationFormat.TestSet
             | ReflectionSerializationFormat.Test)
         ]
@@ -28,7 +28,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         }
 
         private TestTaskType _type;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public TestTaskType Type
         {
             get { return _type; }
@@ -36,7 +36,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         }
 
         private int _displayed;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public int Displayed
         {
             get { return _displayed; }
@@ -44,7 +44,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         }
 
         private TimeSpan _timeSpent;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public TimeSpan Spent
         {
             get { return _timeSpent; }

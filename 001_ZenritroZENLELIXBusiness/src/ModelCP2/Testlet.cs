@@ -11,21 +11,21 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
     {
         /// <summary>Unique Identifier of the object</summary>
         /// <see cref="Zenritro.ZENLELIX.Business.ModelCP2.IUniqueIdentifiedObject.Guid"/>
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
         public System.Guid Guid { get; set; }
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public TimeSpan Duration { get; set; }
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public int Difficulity { get; set; }
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public TimeSpan Break { get; set; }
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public int Level1 { get; set; }
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public int Level2 { get; set; }
         // this is calculating data only, so don't be serialized
         private bool m_isOpened { get; set; }
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public DateTime? ShowOn { get; set; }
         /// <summary>
         /// Sum of points in all tasks in this testlet
@@ -64,6 +64,21 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
         public IList<TestTask> TestTasks { get; private set; }
         [SerializeToNode(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test, BackReferencePropertyName = "ParentTestlet")]
         public IList<Testlet> Testlets { get; private set; }
+        /// <summary>
+        /// The questions of this testlet's tasks.
+        /// </summary>
+        public List<TestQuestion> TestQuestions
+        {
+            get
+            {
+                var questions = new List<TestQuestion>();
+                foreach (TestTask task in TestTasks)
+                {
+                    questions.AddRange(task.TestQuestions);
+                }
+                return questions;
+            }
+        }
         public Stopwatch Elapsed { get; private set; }
         public Test Test { get; set; }
         public Testlet ParentTestlet { get; set; }

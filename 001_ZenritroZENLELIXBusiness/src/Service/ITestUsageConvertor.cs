@@ -25,6 +25,7 @@ namespace Zenritro.ZENLELIX.Business.Service
         SchoolTesting = TestUsage.SchoolTesting,
         HomeTesting = TestUsage.HomeTesting,
         Tutorial = 1 << 3,
-        Preview = 1 << 4
+        Preview = 1 << 4,
+        Survey = 1 << 5
     };
 }

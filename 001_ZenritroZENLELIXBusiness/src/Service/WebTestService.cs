@@ -389,7 +389,7 @@ namespace Zenritro.ZENLELIX.Business.Service
             throw ex;
         }
 
-        public BatchInfo GetBatchInfo(string testkey, string studentkey)
+        public ModelCP2.BatchInfo GetBatchInfo(string testkey, string studentkey)
         {
             using (var webInstance = GetTestService(string.Empty))
             {

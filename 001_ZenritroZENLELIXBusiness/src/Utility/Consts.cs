@@ -6,6 +6,7 @@ namespace Zenritro.ZENLELIX.Business.Utility
         public static readonly string Resource20FileName        = "Resources.xml";
         public static readonly string Resource30FileName        = "Resources.30.xml";
         public static readonly string CompleteTextSplitString   = "XXNCOMPLETEXX";
+        public static readonly string DataAccessColumnResourceId = "Id";
 
         #region Wrong Values
 

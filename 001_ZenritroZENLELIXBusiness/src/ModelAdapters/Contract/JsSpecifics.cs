@@ -34,5 +34,11 @@ namespace Zenritro.ZENLELIX.Business.ModelAdapters.Contract
         {
             this.name = name; this.left = left; this.top = top; this.width = width; this.height = height;
         }
+
+        public string Name { get { return name; } }
+        public int Left { get { return left; } }
+        public int Top { get { return top; } }
+        public int Width { get { return width; } }
+        public int Height { get { return height; } }
     }
 }

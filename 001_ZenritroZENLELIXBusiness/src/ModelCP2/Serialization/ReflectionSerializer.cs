@@ -11,9 +11,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Xml;
 using iSET.Client.BussinesLogic;
-using Zenritro.ZENLELIX.Business.ModelBase3.Extensions;
 using Zenritro.ZENLELIX.Business.ModelCP2.Attributes;
-using Zenritro.ZENLELIX.Business.Utilities;
 
 namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
 {
@@ -1022,7 +1020,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                     var evaluationType = (EvaluationType)Enum.Parse(typeof(EvaluationType), val);
                     propertyInfo.SetValue(obj, evaluationType, null);
                     return;
-                case "tcontainertype":
+                case "testcampaigncontainertype":
                     var containerType = (TestCampaignContainerType)Enum.Parse(typeof(TestCampaignContainerType), val);
                     propertyInfo.SetValue(obj, containerType, null);
                     return;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenritro.ZENLELIX.Business.ModelCP2.UIDef;
 
 namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.CompositeTask
 {

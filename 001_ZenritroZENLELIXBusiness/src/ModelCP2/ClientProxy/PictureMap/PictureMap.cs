@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Zenritro.ZENLELIX.Business.ModelAdapters.Contract;
 using System.Drawing;
 using Zenritro.ZENLELIX.Business.Helpers;
 using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.PictureMap.Helpers;

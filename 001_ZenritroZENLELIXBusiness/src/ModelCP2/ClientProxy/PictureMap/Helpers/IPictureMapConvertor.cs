@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Zenritro.ZENLELIX.Business.ModelAdapters.Contract;
 
 namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.PictureMap.Helpers
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Zenritro.ZENLELIX.Business.ModelAdapters.Contract;
 using System.Linq;
 using Zenritro.ZENLELIX.Business.Service;
 

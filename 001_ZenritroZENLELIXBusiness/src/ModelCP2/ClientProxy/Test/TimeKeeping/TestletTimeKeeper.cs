@@ -167,6 +167,17 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test.TimeKeeping
 
 
 
+        /// <summary>
+        /// Follows the testlet that was opened last: the duration grows by the testlets used so far.
+        /// </summary>
+        public void ConnectToTargetTestlet(ITestProxy test)
+        {
+            testlet = test.CurrentTestLet;
+            InitializeDuration(test);
+        }
+
+
+
         public void InitializeDuration(ITestProxy test)
 
         {

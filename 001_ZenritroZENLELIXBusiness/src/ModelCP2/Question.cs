@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Zenritro.ZENLELIX.Business.ModelCP1.Attributes;
-using Zenritro.ZENLELIX.Business.ModelCP1.Serialization;
+using Zenritro.ZENLELIX.Business.ModelCP2.Attributes;
+using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
 
-namespace Zenritro.ZENLELIX.Business.ModelCP1 {
+namespace Zenritro.ZENLELIX.Business.ModelCP2 {
 
     /// <summary>
     /// Question for batch and test set task 
@@ -13,7 +13,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1 {
         /// Question id
         /// </summary>
         /// <value>a question id</value>
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet, Name = "Id")]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet, Name = "Id")]
         public long QuestionId {
             get {
                 return Id;
@@ -27,7 +27,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1 {
         /// The text of the question
         /// </summary>
         /// <value>question text</value>
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet, Name = "Text")]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet, Name = "Text")]
         public string QuestionText {
             get {
                 return NameText;

@@ -1,9 +1,9 @@
 using System;
 using System.Xml.Serialization;
-using Zenritro.ZENLELIX.Business.ModelCP1.Attributes;
-using Zenritro.ZENLELIX.Business.ModelCP1.Serialization;
+using Zenritro.ZENLELIX.Business.ModelCP2.Attributes;
+using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
 
-namespace Zenritro.ZENLELIX.Business.ModelCP1
+namespace Zenritro.ZENLELIX.Business.ModelCP2
 {
     /// <summary>
     /// Test answer.
@@ -21,7 +21,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         /// <summary>
         /// Get the GUID of the test answer. 
         /// </summary>
-        [SerializeTo(ReflectionSerializationFormat.Batch |
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch |
             ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
         public Guid Guid
         {
@@ -37,6 +37,39 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         {
             get { return answeredValue; }
             set { answeredValue = value; }
+        }
+
+        /// <summary>
+        /// The kind of control that takes this answer.
+        /// </summary>
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public TestAnswerType TestAnswerType { get; set; }
+
+        /// <summary>
+        /// The file attached as the answer of an open task.
+        /// </summary>
+        [SerializeToCData(ReflectionSerializationFormat.Test)]
+        public byte[] Attachment { get; set; }
+
+        /// <summary>
+        /// The slot of a split drop zone that the answer was dropped in.
+        /// </summary>
+        public int DropZoneIndex { get; set; }
+
+        /// <summary>
+        /// The student gave this answer: chose it, typed text or dropped it somewhere.
+        /// </summary>
+        public bool IsMarked
+        {
+            get { return HasValue; }
+        }
+
+        /// <summary>
+        /// The answer is marked if and only if it is correct (a text: if it is one of the correct texts).
+        /// </summary>
+        public bool IsMarkedCorrectly
+        {
+            get { return IsAnsweredCorrectly; }
         }
 
         /// <summary>
@@ -71,22 +104,25 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         /// </summary>
         public bool HasValue { 
             get {
-                switch (TestQuestion.Type) {
-                    case TestQuestionType.SingleAnswer: 
-                    case TestQuestionType.MultipleAnswers:
+                switch (TestAnswerType) {
+                    case TestAnswerType.RadioBox: 
+                    case TestAnswerType.CheckBox:
+                    case TestAnswerType.ComboBox:
+                    case TestAnswerType.Region:
                         return Helpers.CommonObjectHelper.GetBooleanValue(AnsweredValue);
 
-                    case TestQuestionType.ExactText:
-                    case TestQuestionType.ExactNumber:
-                    case TestQuestionType.ExactDate:
+                    case TestAnswerType.TextBox:
+                    case TestAnswerType.MultilineTextBox:
+                    case TestAnswerType.Attachment:
                         return AnsweredValue != null && AnsweredValue is string && !string.IsNullOrEmpty((string)AnsweredValue);
 
-                    case TestQuestionType.Map:
+                    case TestAnswerType.Item:
+                    case TestAnswerType.Field:
                         return Helpers.CommonObjectHelper.GetObjectValue<long>(AnsweredValue) > 0; 
 
-                    case TestQuestionType.Unknown:
+                    case TestAnswerType.Unknown:
                     default:
-                        throw new ApplicationException(String.Format(qd.a("TestAnswer.cs_1", 33133068), TestQuestion.Type));
+                        throw new ApplicationException(String.Format(qd.a("TestAnswer.cs_1", 33133068), TestAnswerType));
                 }
             }
         }
@@ -96,20 +132,21 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         /// </summary>
         public bool IsAnsweredCorrectly { 
             get {
-                switch (TestQuestion.Type)
+                switch (TestAnswerType)
                 {
-                    case TestQuestionType.SingleAnswer:
-                    case TestQuestionType.MultipleAnswers: 
+                    case TestAnswerType.RadioBox:
+                    case TestAnswerType.CheckBox: 
+                    case TestAnswerType.ComboBox:
+                    case TestAnswerType.Region:
                         return Helpers.CommonObjectHelper.GetBooleanValue(AnsweredValue) == Answer.IsCorrect;
-                    case TestQuestionType.ExactText:
-                    case TestQuestionType.ExactNumber:
-                    case TestQuestionType.ExactDate:
+                    case TestAnswerType.TextBox:
                         return IsTextValid();
-                    case TestQuestionType.Map:
-                        return IsMapValid();
-                    case TestQuestionType.Unknown:
+                    case TestAnswerType.Item:
+                    case TestAnswerType.Field:
+                        return IsLinkValid();
+                    case TestAnswerType.Unknown:
                     default: 
-                        throw new ApplicationException(String.Format(qd.a("TestAnswer.cs_1", 33133068), TestQuestion.Type));
+                        throw new ApplicationException(String.Format(qd.a("TestAnswer.cs_1", 33133068), TestAnswerType));
                 }
             }
         }
@@ -129,20 +166,26 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
             return false;
         }
 
-        private static object ConvertAnsweredValueToTestQuestionType(string answerdin, TestQuestionType type)
+        private static object ConvertAnsweredValueToTestQuestionType(string answerdin, TestAnswerType type)
         {
             switch (type) 
             {
-                case TestQuestionType.SingleAnswer: 
-                case TestQuestionType.MultipleAnswers: 
+                case TestAnswerType.RadioBox: 
+                case TestAnswerType.CheckBox: 
+                case TestAnswerType.ComboBox:
                     return Helpers.CommonObjectHelper.GetBooleanValue(answerdin); 
-                case TestQuestionType.ExactText:
-                case TestQuestionType.ExactNumber:
-                case TestQuestionType.ExactDate:
+                case TestAnswerType.TextBox:
+                case TestAnswerType.MultilineTextBox:
                     return answerdin != null ? answerdin.ToString():string.Empty; 
                 default: 
                     throw new ApplicationException(String.Format(qd.a("TestAnswer.cs_1", 33133068), type));
             }
+        }
+
+        private bool IsLinkValid()
+        {
+            long questionId = TestQuestion.Question.Id;
+            return (Helpers.CommonObjectHelper.GetObjectValue<long>(AnsweredValue) == questionId) == Answer.IsCorrect;
         }
 
         private bool IsTextValid()

@@ -1,15 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
-using Zenritro.ZENLELIX.Business.ModelCP1.Attributes;
-using Zenritro.ZENLELIX.Business.ModelCP1.Serialization;
+using Zenritro.ZENLELIX.Business.ModelCP2.Attributes;
+using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
 
-namespace Zenritro.ZENLELIX.Business.ModelCP1
+namespace Zenritro.ZENLELIX.Business.ModelCP2
 {
     [SerializeClassToNode]
     public class Test : PersistentNamedObject, IUniqueIdentifiedObject
     {
         private Guid _guid;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
         public Guid Guid
         {
             get { return _guid; }
@@ -17,7 +18,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private TestType _testType;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
         public TestType TestType
         {
             get { return _testType; }
@@ -25,7 +26,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private TimeSpan _duration;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public TimeSpan Duration
         {
             get { return _duration; }
@@ -33,7 +34,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private TimeSpan _warningInterval;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public TimeSpan WarningInterval
         {
             get { return _warningInterval; }
@@ -41,7 +42,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private DateTime _dateStarted;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public DateTime DateStarted
         {
             get { return _dateStarted; }
@@ -49,7 +50,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private DateTime _dateEnded;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public DateTime DateEnded
         {
             get { return _dateEnded; }
@@ -57,7 +58,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private DateTime _dateOpened;
-        [SerializeTo(ReflectionSerializationFormat.Test)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Test)]
         public DateTime DateOpened
         {
             get { return _dateOpened; }
@@ -65,7 +66,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private string _serviceUrl1;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public string ServiceUrl1
         {
             get { return _serviceUrl1; }
@@ -73,7 +74,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
         }
 
         private string _serviceUrl2;
-        [SerializeTo(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
         public string ServiceUrl2
         {
             get { return _serviceUrl2; }
@@ -144,7 +145,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
                 int count = 0;
                 foreach (var tq in Testlet.TestQuestions)
                 {
-                    if (tq.Answered)
+                    if (tq.IsAnswered)
                     {
                         count++;
                     }
@@ -153,7 +154,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
                 {
                     foreach (var tq in tlt.TestQuestions)
                     {
-                        if (tq.Answered)
+                        if (tq.IsAnswered)
                         {
                             count++;
                         }
@@ -191,7 +192,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
                 throw new ApplicationException("Unexpected Level value");
             foreach (var tq in Testlet.TestQuestions)
             {
-                if (tq.IsAnsweredCorrectly)
+                if (tq.TestAnswers.TrueForAll(ta => ta.IsAnsweredCorrectly))
                 {
                     points++;
                 }
@@ -211,9 +212,93 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1
             return null;
         }
 
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet | ReflectionSerializationFormat.Test)]
+        public string Name
+        {
+            get { return NameText; }
+            set { NameText = value; }
+        }
+
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public EvaluationType EvaluationType { get; set; }
+
+        /// <summary>
+        /// The test may be saved and sent before its time is over.
+        /// </summary>
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public bool CanSaveAndSend { get; set; }
+
+        /// <summary>
+        /// An interrupted test starts again from its beginning.
+        /// </summary>
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public bool ContinueFromStart { get; set; }
+
+        /// <summary>
+        /// Ids of the resources offered with the whole test, separated by <see cref="Resource.ResourceIdSeparator"/>.
+        /// </summary>
+        [SerializeToAttribute(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet)]
+        public string ResourceIds { get; set; }
+
+        [SerializeToNode(ReflectionSerializationFormat.Batch | ReflectionSerializationFormat.TestSet, BackReferencePropertyName = "Test")]
+        public List<Gadget> Gadgets { get; private set; }
+
+        /// <summary>
+        /// The resources named by <see cref="ResourceIds"/>, once <see cref="LoadResourceGadgets"/> has run.
+        /// </summary>
+        public ResourceList Resources { get; private set; }
+
+        public List<long> GetResourceIdsInList()
+        {
+            var ids = new List<long>();
+            if (!string.IsNullOrEmpty(ResourceIds))
+            {
+                foreach (string id in ResourceIds.Split(new[] { Resource.ResourceIdSeparator }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    ids.Add(long.Parse(id.Trim(), System.Globalization.CultureInfo.InvariantCulture));
+                }
+            }
+            foreach (Gadget gadget in Gadgets)
+            {
+                if (gadget.Resource != null && gadget.Resource.Id > 0)
+                {
+                    ids.Add(gadget.Resource.Id);
+                }
+            }
+            return ids;
+        }
+
+        /// <summary>
+        /// Takes the test's resources and the resources of its gadgets from the loaded list.
+        /// </summary>
+        public void LoadResourceGadgets(ResourceList resourceList)
+        {
+            Resources = new ResourceList();
+            if (!string.IsNullOrEmpty(ResourceIds))
+            {
+                foreach (string id in ResourceIds.Split(new[] { Resource.ResourceIdSeparator }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    long resourceId = long.Parse(id.Trim(), System.Globalization.CultureInfo.InvariantCulture);
+                    if (resourceList.ContainsId(resourceId))
+                    {
+                        Resources.Resources.Add(resourceList[resourceId]);
+                    }
+                }
+            }
+            foreach (Gadget gadget in Gadgets)
+            {
+                if (gadget.Resource != null && resourceList.ContainsId(gadget.Resource.Id))
+                {
+                    gadget.Resource = resourceList[gadget.Resource.Id];
+                }
+            }
+        }
+
         public Test()
         {
             Elapsed = new Stopwatch();
+            Gadgets = new List<Gadget>();
+            Resources = new ResourceList();
         }
     }
 }
