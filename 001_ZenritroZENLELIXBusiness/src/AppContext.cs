@@ -221,7 +221,18 @@ namespace Zenritro.ZENLELIX.Business
         {
             get
             {
-                return Path.Combine(ApplicationPath, String.IsNullOrEmpty(Configuration.RepositoryFolder) || !FileSystemHelper.IsPathValid(Configuration.RepositoryFolder) ? "Repository" : Configuration.RepositoryFolder);
+                var repositoryFolderPath = Path.Combine(ApplicationPath, String.IsNullOrEmpty(Configuration.RepositoryFolder) || !FileSystemHelper.IsPathValid(Configuration.RepositoryFolder) ? "Repository" : Configuration.RepositoryFolder);
+
+                //make sure that the repository folder exists
+                try
+                {
+                    FileSystemHelper.EnsureDirectory(repositoryFolderPath, false);
+                }
+                catch (Exception ex)
+                {
+                    LogManager.Error("The repository folder could not be created.", ex);
+                }
+                return repositoryFolderPath;
             }
         }
         #endregion

@@ -263,7 +263,7 @@ namespace Zenritro.ZENLELIX.Business.Service.TestSetManager
 			File.WriteAllText(fileName, strToSerialize);
 		}
 
-		public void SaveTestSetToDelivery(TestSet testSet)
+		public string SaveTestSetToDelivery(TestSet testSet)
 		{
 			string dirName = _deliveryNamer.GetTestCampaignPath(testSet.TestCampaignContainerId);
 			if (!Directory.Exists(dirName))
@@ -278,6 +278,7 @@ namespace Zenritro.ZENLELIX.Business.Service.TestSetManager
 			ISerializer<TestSet> serializer = new ReflectionSerializer<TestSet>(ReflectionSerializationFormat.Test, true);
 			string strToSerialize = serializer.Serialize(testSet);
 			File.WriteAllText(fileName, strToSerialize);
+			return fileName;
 		}
 
 		/// <summary>

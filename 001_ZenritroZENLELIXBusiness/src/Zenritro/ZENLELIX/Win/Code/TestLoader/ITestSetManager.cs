@@ -41,7 +41,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestLoader
         /// such flag.
         /// </summary>
         void SaveTestSetToSpecificDirectory(string rootPath, TestSet testSet, bool useEncryption);
-        void SaveTestSetToDelivery(TestSet testSet);
+        string SaveTestSetToDelivery(TestSet testSet);
         void CreateOrUpdateTestCampaignContainerInfoIntoArbitraryFile(TestCampaignContainerInfo testCampaignContainerInfo,
             string infoFilePath);
     }
