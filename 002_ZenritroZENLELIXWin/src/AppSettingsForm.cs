@@ -16,6 +16,7 @@ using Ionic.Zip;
 using Zenritro.ZENLELIX.Business;
 using Zenritro.ZENLELIX.Business.Helpers;
 using Zenritro.ZENLELIX.Business.ModelCP2;
+using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
 using Zenritro.ZENLELIX.Business.Service;
 using Zenritro.ZENLELIX.Business.Service.TestSetManager;
 using Zenritro.ZENLELIX.Business.Utility;
@@ -577,7 +578,7 @@ namespace Zenritro.ZENLELIX.Win
 			// 
 			// colTestStationName
 			// 
-			this.colTestStationName.DataPropertyName = "ComputerName";
+			this.colTestStationName.DataPropertyName = "Path";
 			resources.ApplyResources(this.colTestStationName, "colTestStationName");
 			this.colTestStationName.Name = "colTestStationName";
 			// 
@@ -1319,17 +1320,17 @@ namespace Zenritro.ZENLELIX.Win
 
 		private IList<DataXmlHeader> GetDeliveryFilesData(bool useCCBData)
 		{
-			return TestSetUtil.GetDataXmlHeadersFromDelivery(AppContext.Current.DeliveryPath, true, useCCBData);
+			return TestSetUtil.CreateList(AppContext.Current.DeliveryPath, true, useCCBData);
 		}
 
 		private IList<DataXmlHeader> GetRepositoryFilesData()
 		{
-			return TestSetUtil.GetDataXmlHeadersFromDelivery(AppContext.Current.RepositoryPath, false, false);
+			return TestSetUtil.CreateList(AppContext.Current.RepositoryPath, false, false);
 		}
 
 		private IList<DataXmlHeader> GetInProcessFilesData()
 		{
-			return TestSetUtil.GetDataXmlHeadersFromDelivery(AppContext.Current.InProcessPath, false, false);
+			return TestSetUtil.CreateList(AppContext.Current.InProcessPath, false, false);
 		}
 
 		private void ExportExecutedTests(string folder)
@@ -1386,7 +1387,8 @@ namespace Zenritro.ZENLELIX.Win
 			{
 				foreach (ZipEntry entry in archive.EntriesSorted)
 				{
-					var key = TestSet.GetTestSetKeyByFileName(entry.FileName);
+					var fileNameMatch = _oldVersionNamingProvider.TestSetFileNameRegex.Match(Path.GetFileName(entry.FileName));
+					var key = fileNameMatch.Success ? fileNameMatch.Groups[2].Value : null;
 					if (!string.IsNullOrEmpty(key))
 					{
 
@@ -1461,7 +1463,7 @@ namespace Zenritro.ZENLELIX.Win
 						FileSystemHelper.DeleteAllFilesInRepositoryRoot();
 					}
 
-					var rowsTemp = BatchDownloader.ProcessBatchFile(null, _currentVersionOutputTestSetManager, _currentVersionNamingProvider, progress, batchHeader, filename);
+					var rowsTemp = BatchDownloader.ProcessBatch(null, _currentVersionOutputTestSetManager, _currentVersionNamingProvider, progress, batchHeader, filename);
 					if (rowsTemp != Consts.WrongInt)
 					{
 						rownum += rowsTemp;
@@ -1505,11 +1507,11 @@ namespace Zenritro.ZENLELIX.Win
 				foreach (var file in files)
 				{
 					// TestSet files
-					if (_currentVersionNamingProvider.TestSetFileNameRegex.IsMatch(file))
+					if (_currentVersionNamingProvider.TestSetFileNameRegex.IsMatch(Path.GetFileName(file)))
 					{
 						DataXmlHeader testSetHeader;
 						using (var testSetStream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
-							testSetHeader = TestSetUtil.GetTestSetHeader(testSetStream, false);
+							testSetHeader = TestSetUtil.ReadHeader(testSetStream, false);
 
 						var outputFolderOfCampaign = _currentVersionNamingProvider.GetTestCampaignPath(testSetHeader.TestCampaignContainerId);
 						if (!Directory.Exists(outputFolderOfCampaign))
@@ -1707,7 +1709,7 @@ namespace Zenritro.ZENLELIX.Win
 
 						service.UploadTestSetByAdmin(AppContext.Current.CurrentUser.Login, AppContext.Current.CurrentUser.Password, key, xml);
 					
-						TestSetUtil.SaveDeliveryState(filePath, TestSetDeliveryState.Sent);
+						TestSetUtil.ResetTestSet(filePath, TestSetDeliveryState.Sent, string.Empty, ReflectionSerializationFormat.Test);
 					
 						countSent++;
 					}
@@ -1729,7 +1731,7 @@ namespace Zenritro.ZENLELIX.Win
 			{
 				if (AppContext.Current.Configuration.TestStationsFileName != null)
 				{
-					var pcNameList = ReadTestStationsFile(AppContext.Current.Configuration.TestStationsFileName);
+					var pcNameList = ReadTestStationsFile(AppContext.Current.TestStationsPath);
 					gridTestStationsBindingSource.DataSource = pcNameList;
 					HasTestStationsLoaded = true;
 				}
@@ -1980,7 +1982,7 @@ namespace Zenritro.ZENLELIX.Win
 		{
 			while (true)
 			{
-				EventWaitHandle waitHandle = BatchDownloader.GetDownloadWaitHandle();
+				EventWaitHandle waitHandle = BatchDownloader.GetApplicationEventHandle();
 				bool loopEnd = waitHandle.WaitOne(0, false);
 				if (!loopEnd)
 				{
@@ -2006,9 +2008,9 @@ namespace Zenritro.ZENLELIX.Win
 			batchDownloader = new BatchDownloader();
 
 			batchDownloader.ProgressChanged += DownloadAndProcessBatch_OnProgressChanged;
-			batchDownloader.Completed += DownloadAndProcessBatch_OnCompleted;
+			batchDownloader.DownloadCompleted += DownloadAndProcessBatch_OnCompleted;
 
-			batchDownloader.DoWorkAsync(null, true, AppContext.Current.Configuration.TimeoutHigh, BatchType.Tutorial);
+			batchDownloader.Download(null, true, AppContext.Current.Configuration.TimeoutHigh, BatchType.Tutorial);
 			progressForm.ShowDialog(this);
 		}
 
@@ -2074,7 +2076,7 @@ namespace Zenritro.ZENLELIX.Win
 		{
 			var result = (BatchResult)e.Result;
 			// hide progress form
-			progressForm.Hide();
+			progressForm.Close();
 
 			if (result.Result == DownloadAndProcessBatchResultEnum.Success)
 			{
@@ -2215,7 +2217,7 @@ namespace Zenritro.ZENLELIX.Win
 		void workerCheckMessages_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			if (batchCheckDialog != null)
-				batchCheckDialog.Hide();
+				batchCheckDialog.Close();
 
 			if (e.Error != null)
 				return;
@@ -2254,7 +2256,7 @@ namespace Zenritro.ZENLELIX.Win
 
 			while (true)
 			{
-				EventWaitHandle waitHandle = BatchDownloader.GetDownloadWaitHandle();
+				EventWaitHandle waitHandle = BatchDownloader.GetApplicationEventHandle();
 				bool loopEnd = waitHandle.WaitOne(0, false);
 				if (!loopEnd)
 				{
@@ -2280,9 +2282,9 @@ namespace Zenritro.ZENLELIX.Win
 			batchDownloader = new BatchDownloader();
 
 			batchDownloader.ProgressChanged += DownloadAndProcessBatch_OnProgressChanged;
-			batchDownloader.Completed += DownloadAndProcessBatch_OnCompleted;
+			batchDownloader.DownloadCompleted += DownloadAndProcessBatch_OnCompleted;
 
-			batchDownloader.DoWorkAsync(batchObject.TestCampaignContainerId, deleteExistingTestSets, AppContext.Current.Configuration.TimeoutHigh, BatchType.Tests, BatchType.Tutorial);
+			batchDownloader.Download(batchObject.TestCampaignContainerId, deleteExistingTestSets, AppContext.Current.Configuration.TimeoutHigh, BatchType.Tests, BatchType.Tutorial);
 			progressForm.ShowDialog(this);
 
 			return true;

@@ -10,7 +10,7 @@ namespace Zenritro.ZENLELIX.Win
     partial class FormReport
     {
         private IContainer components;
-        private ucTitleGradient ucTitle;
+        private ucTitleGradientNew ucTitle;
         private PanelControl panelBottom;
         private PanelControl panelBrowser;
         private WebBrowser webBrowserReport;
@@ -42,7 +42,7 @@ namespace Zenritro.ZENLELIX.Win
             labelTimerTitle = new LabelControl();
             labelInfo = new LabelControl();
             panelBottom = new PanelControl();
-            ucTitle = new ucTitleGradient();
+            ucTitle = new ucTitleGradientNew();
             ((ISupportInitialize) panelBrowser).BeginInit();
             panelBrowser.SuspendLayout();
             ((ISupportInitialize) panelTimer).BeginInit();

@@ -2,12 +2,13 @@
 
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Zenritro.ZENLELIX.Business.Model;
+using Zenritro.ZENLELIX.Business.ModelCP2;
 using Zenritro.ZENLELIX.Win.Properties;
 
 #endregion
@@ -31,6 +32,8 @@ namespace Zenritro.ZENLELIX.Win
 
         private readonly Test m_test;
 
+        private readonly List<TestQuestion> m_questions = new List<TestQuestion>();
+
         private readonly IList<string> m_images = new List<string>();
 
         private readonly Regex m_regex = new Regex(Resources.StudentReportTemplateQuestionList);
@@ -44,6 +47,7 @@ namespace Zenritro.ZENLELIX.Win
         public FormReport(Test test)
         {
             m_test = test;
+            AddQuestions(test.Testlet);
             m_body = Resources.StudentReportTemplate;
             m_body = FillTemplate(m_body);
 
@@ -93,10 +97,29 @@ namespace Zenritro.ZENLELIX.Win
 
         #region Methods
 
+        private void AddQuestions(Testlet testlet)
+        {
+            m_questions.AddRange(testlet.TestQuestions);
+            foreach (Testlet childTestlet in testlet.Testlets)
+                AddQuestions(childTestlet);
+        }
+
+        // a question is right when the scoring gave it all its points
+        private static bool IsCorrect(TestQuestion question)
+        {
+            return question.QuestionPoints.HasValue && question.PointsPositive > 0 && question.QuestionPoints.Value >= question.PointsPositive;
+        }
+
+        // the ModelCP2 question has no category of its own: it is the test set's
+        private string CategoryName(TestQuestion question)
+        {
+            return m_test.TestSet.CategoryName;
+        }
+
         private string FillTemplate(string body)
         {
             int m_correctCount = GetCorrectCount();
-            int m_wrongCount = m_test.TestQuestions.Count - m_correctCount;
+            int m_wrongCount = m_questions.Count - m_correctCount;
             body = FillCount(body, Resources.StudentReportTemplateCorrectAnswers, m_correctCount);
             body = FillCount(body, Resources.StudentReportTemplateIncorrectAnswers, m_wrongCount);
 
@@ -128,21 +151,21 @@ namespace Zenritro.ZENLELIX.Win
 
         private string CategoryLabel(string category)
         {
-            int total = m_test.TestQuestions.FindAll(x => x.Question.Category.Name.Equals(category)).Count;
+            int total = m_questions.FindAll(x => CategoryName(x).Equals(category)).Count;
             int correct =
-                m_test.TestQuestions.FindAll(x => x.Question.Category.Name.Equals(category) && x.IsCorrect).Count;
+                m_questions.FindAll(x => CategoryName(x).Equals(category) && IsCorrect(x)).Count;
             return correct + Resources.FormReport_BrowserCategoryDelim + (total - correct);
         }
 
         private IList<string> GetCategories()
         {
             IList<string> categories = new List<string>();
-            m_test.TestQuestions.ForEach(delegate(TestQuestion item)
+            m_questions.ForEach(delegate(TestQuestion item)
             {
                 try
                 {
-                    if (!categories.Contains(item.Question.Category.Name))
-                        categories.Add(item.Question.Category.Name);
+                    if (!categories.Contains(CategoryName(item)))
+                        categories.Add(CategoryName(item));
                 }
                 catch
                 {
@@ -153,7 +176,7 @@ namespace Zenritro.ZENLELIX.Win
 
         private int GetCorrectCount()
         {
-            return m_test.TestQuestions.FindAll(delegate(TestQuestion item) { return item.IsCorrect; }).Count;
+            return m_questions.FindAll(delegate(TestQuestion item) { return IsCorrect(item); }).Count;
         }
 
         private string FillCount(String body, String replacement, Object count)
@@ -164,11 +187,11 @@ namespace Zenritro.ZENLELIX.Win
         private string FillQuestion(string body, string replacement, string question)
         {
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < m_test.TestQuestions.Count; i++)
+            for (int i = 0; i < m_questions.Count; i++)
             {
                 string q = question;
                 q = FillQuestionTable(q, i, Resources.StudentReportTemplateQuestionListNum);
-                q = FillQuestionListWrap(q, m_test.TestQuestions[i], Resources.StudentReport_TestQuestionWrap);
+                q = FillQuestionListWrap(q, m_questions[i], i + 1, Resources.StudentReport_TestQuestionWrap);
 
                 sb.Append(q);
             }
@@ -179,7 +202,7 @@ namespace Zenritro.ZENLELIX.Win
         private string FillQuestionTable(string body, int start, string replacement)
         {
             StringBuilder table = new StringBuilder(Resources.FormReport_BrowserQuestionTableHead);
-            int total = m_test.TestQuestions.Count;
+            int total = m_questions.Count;
             int rows = (total/MaxQuestionsPerRow > 0) ? MaxQuestionsPerRow : total;
             int columns = (total/MaxQuestionsPerRow) + 1;
             for (int i = 0; i < rows; i++)
@@ -190,11 +213,11 @@ namespace Zenritro.ZENLELIX.Win
                     int idx = j*MaxQuestionsPerRow + i;
                     if (idx < total)
                     {
-                        TestQuestion q = m_test.TestQuestions[idx];
+                        TestQuestion q = m_questions[idx];
                         table.AppendFormat(Resources.FormReport_BrowserQuestionTableBody,
                             70/columns, GetCellBackgroundColor(q, (idx == start)),
                             (idx == start) ? Resources.FormReport_BrowserLeftMostBorder : Resources.FormReport_BrowserBorder,
-                            string.Format(Resources.FormReport_BrowserQuestionLink, idx, q.Number),
+                            string.Format(Resources.FormReport_BrowserQuestionLink, idx, idx + 1),
                             30/columns);
                     }
                     else
@@ -211,41 +234,43 @@ namespace Zenritro.ZENLELIX.Win
 
         private string GetCellBackgroundColor(TestQuestion question, bool isStart)
         {
-            if (!question.IsCorrect)
+            if (!IsCorrect(question))
             {
                 return isStart ? RedColor : RedBackColor;
             }
             return isStart ? GreenColor : GreenBackColor;
         }
 
-        private string FillQuestionListWrap(string body, TestQuestion question, string replacement)
+        private string FillQuestionListWrap(string body, TestQuestion question, int number, string replacement)
         {
             string END = Resources.FormReport_BrowserSpan;
             StringBuilder sb = new StringBuilder(Resources.FormReport_BrowserSingleQuestionTableHead);
-            sb.AppendFormat(END, Resources.StudentReportTemplateQuestionLine + question.Number);
-            if (!string.IsNullOrEmpty(question.Question.Description))
-                sb.AppendFormat(END, question.Question.Description);
-            if (!string.IsNullOrEmpty(question.Question.Text))
-                sb.AppendFormat(END, question.Question.Text);
+            sb.AppendFormat(END, Resources.StudentReportTemplateQuestionLine + number);
+            if (!string.IsNullOrEmpty(question.Question.NameText))
+                sb.AppendFormat(END, question.Question.NameText);
+            if (!string.IsNullOrEmpty(question.Question.QuestionText))
+                sb.AppendFormat(END, question.Question.QuestionText);
 
-            if (null != question.Question.Image)
+            Image image = question.Question.ResourcePre == null ? null : question.Question.ResourcePre.Image;
+            if (null != image)
             {
                 string temp = Path.GetTempFileName();
                 m_images.Add(temp);
-                question.Question.Image.Save(temp, ImageFormat.Png);
+                image.Save(temp, ImageFormat.Png);
                 sb.AppendFormat(Resources.FormReport_BrowserSingleQuestionImage,
                     Resources.FormReport_BrowserQuestionImageFormat + temp +
-                    Resources.FormReport_BrowserQuestionImageFormatSpacer + question.Question.Text + Resources.FormReport_BrowserQuestionImageFormatEnd
+                    Resources.FormReport_BrowserQuestionImageFormatSpacer + question.Question.QuestionText + Resources.FormReport_BrowserQuestionImageFormatEnd
                     );
             }
             sb.Append(Resources.FormReport_BrowserTableFooter);
             sb.Append(Resources.FormReport_BrowserSingleQuestionTableBody);
-            foreach (TestAnswer answer in question.TestAnswers)
+            for (int i = 0; i < question.TestAnswers.Count; i++)
             {
-                bool correctAnswer = Convert.ToBoolean(answer.Answer.CorrectValue);
-                bool answered = Convert.ToBoolean(answer.AnsweredValue);
-                sb.Append(string.Format(Resources.FormReport_BrowserSingleQuestionList, GetAnswerSpan(correctAnswer, answered), Convert.ToChar(answer.Number + 65 - 1),
-                                        correctAnswer ? GreenColor : WhiteColor, answer.Answer.Text));
+                TestAnswer answer = question.TestAnswers[i];
+                bool correctAnswer = answer.Answer.IsCorrect;
+                bool answered = answer.IsMarked;
+                sb.Append(string.Format(Resources.FormReport_BrowserSingleQuestionList, GetAnswerSpan(answered && question.CanEvaluatePoints && answer.IsAnsweredCorrectly, answered), Convert.ToChar(i + 65),
+                                        correctAnswer ? GreenColor : WhiteColor, answer.Answer.AnswerText));
             }
             sb.Append(Resources.FormReport_BrowserTableFooter);
             body = body.Replace(replacement, sb.ToString());

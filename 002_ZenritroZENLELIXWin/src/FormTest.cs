@@ -233,17 +233,17 @@ namespace Zenritro.ZENLELIX.Win
             IAnswerableComponent ac;
             TestTask currentTestTask = mTestProxy.CurrentTestTask;
             if (currentTestTask.Task.ResourcePost!=null && currentTestTask.Task.ResourcePost!=null
-                && currentTestTask.Task.ResourcePost.Type == ResourceType.WelbevanCompositeTask)
+                && currentTestTask.Task.ResourcePost.Type == ResourceType.Javascript)
             {
                 CompositeTask compositeTask = new CompositeTask() {
                     Parent = this.panelCompositeTask,
 	                Width = this.flowLayoutPanelTest.ClientSize.Width - 46
                 };
-                compositeTask.Initialize(mTestProxy.CurrentTestTask, flowLayoutPanelTest);
+                compositeTask.Render(mTestProxy.CurrentTestTask, flowLayoutPanelTest);
                 compositeTask.ComponentHeightUpdated += ComponentHeigtChanged;
                 ac = compositeTask;
             }
-            else if (currentTestTask.Type==TestTaskType.Simple)
+            else if (currentTestTask.Type==TestTaskType.Basic)
             {
                 ac = new ucAsnwerList(mTestProxy.GetTaskAsSimple());
                 ((ucAsnwerList)ac).ShowAnswers();
@@ -254,7 +254,7 @@ namespace Zenritro.ZENLELIX.Win
                 ac = new PictureMap(mTestProxy.GetTaskAsPictureMap());
                 ((PictureMap)ac).ComponentHeightUpdated += ComponentHeigtChanged;
             }
-            else if (currentTestTask.Type==TestTaskType.OpenAnswer)
+            else if (currentTestTask.Type==TestTaskType.Open)
             {
                 OpenAnswer oa = new OpenAnswer(mTestProxy.GetTaskAsOpen()) {
                     Parent = this.panelCompositeTask ,
@@ -263,14 +263,14 @@ namespace Zenritro.ZENLELIX.Win
                 ac = oa;
                 ((IResizableComponent)ac).ComponentHeightUpdated += ComponentHeigtChanged;
             }
-            else if (currentTestTask.Type == TestTaskType.TaskWithReturn || currentTestTask.Type == TestTaskType.TaskWithCpMarkup
-                || currentTestTask.Type == TestTaskType.CpMarkup || currentTestTask.Type == TestTaskType.CpMarkupOrTaskWithReturn)
+            else if (currentTestTask.Type == TestTaskType.LinkTerm || currentTestTask.Type == TestTaskType.LinkToText
+                || currentTestTask.Type == TestTaskType.CompleteText || currentTestTask.Type == TestTaskType.CompleteSentences)
             {
                 CompositeTask compositeTaskControl = new CompositeTask() {
                     Parent = this.panelCompositeTask,
                     Width = this.flowLayoutPanelTest.ClientSize.Width - 46
                 };
-                compositeTaskControl.Initialize(mTestProxy.CurrentTestTask, this, flowLayoutPanelTest);
+                compositeTaskControl.DisplayEditor(mTestProxy.CurrentTestTask, this, flowLayoutPanelTest);
                 compositeTaskControl.ComponentHeightUpdated += ComponentHeigtChanged;
                 ac = compositeTaskControl;
             }
@@ -350,7 +350,7 @@ namespace Zenritro.ZENLELIX.Win
 
             IResizableComponent resizable = this.panelCompositeTask.Controls.Count > 0 ? this.panelCompositeTask.Controls[0] as IResizableComponent : null;
 
-            if (resizable is ucAsnwerList || resizable is PictureMap || resizable is CompositeTaskControl)
+            if (resizable is ucAsnwerList || resizable is PictureMap)
             {
                 resizable.ResizeWidth(maxCompositeQuestionControlWidth - 6);
                 this.panelCompositeTask.Width = resizable.Width;
@@ -361,7 +361,14 @@ namespace Zenritro.ZENLELIX.Win
                 this.panelCompositeTask.Height = resizable.Height;
             }
 
-            ShowScrollBar(this.flowLayoutPanelTest.Handle, 0, false);
+            try
+            {
+                ShowScrollBar(this.flowLayoutPanelTest.Handle, 0, false);
+            }
+            catch (TypeLoadException)
+            {
+                // no user32.dll outside Windows (Mono): the scroll bar stays as it is
+            }
 
             this.panelCompositeTask.Invalidate();
             
@@ -614,7 +621,7 @@ namespace Zenritro.ZENLELIX.Win
 
         public FormTest(ITestProxy testProxy, bool minimizable)
         {
-            mTextProvider = TextProviderFactory.GetInstance().GetTextProvider();
+            mTextProvider = TextProviderFactory.Factory().GetTextProvider();
             mTestProxy = testProxy;
 
             if (minimizable)
@@ -652,8 +659,8 @@ namespace Zenritro.ZENLELIX.Win
             InitializeGadgetButtons();
 
             mouseMessageFilter = new MouseMessageFilter();
-            mouseMessageFilter.OnMouseWheel += MouseWheelReceived;
-            mouseMessageFilter.Activate();
+            mouseMessageFilter.MouseWheelEvent += MouseWheelReceived;
+            mouseMessageFilter.AddFilter();
 
             if (mTestProxy.TimeKeeping != null)
             {
@@ -1186,7 +1193,7 @@ namespace Zenritro.ZENLELIX.Win
         {
             SaveTask();
 
-            requestWarning = requestWarning && this.mTestProxy.Test.TestType != TestType.Debriefing && this.mTestProxy.Test.TestType != TestType.Feedback;
+            requestWarning = requestWarning && this.mTestProxy.Test.TestType != TestType.SurveyBefore && this.mTestProxy.Test.TestType != TestType.SurveyAfter;
 
             if (requestWarning && !HantleEndTestConfirm())
             {
@@ -1195,17 +1202,15 @@ namespace Zenritro.ZENLELIX.Win
 
             switch (mTestProxy.Test.TestType)
             {
-                case TestType.Normal:
-                case TestType.Validation:
-                case TestType.Questionnaire:
-                case TestType.ValidationBreak:
-                case TestType.Medicine:
-                case TestType.PreTest:
-                case TestType.Pause:
+                case TestType.Test:
+                case TestType.Certification:
+                case TestType.School:
+                case TestType.Home:
+                case TestType.Tutorial:
                     AppMessageBox.Show(this, Properties.Resources.MSG_TestTestEnded, Properties.Resources.MSG_TestTestEnded_Title, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
-                case TestType.Debriefing:
-                case TestType.Feedback:
+                case TestType.SurveyBefore:
+                case TestType.SurveyAfter:
                     AppMessageBox.Show(this, string.Format(Properties.Resources.MSG_ThanksFor, mTextProvider.GetTestTypeName2Case(mTestProxy.Test.TestType).ToLower()),
                         string.Format(Properties.Resources.MSG_ThanksFor_Title, mTextProvider.GetTestTypeName2Case(mTestProxy.Test.TestType).ToLower()), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
@@ -1230,13 +1235,14 @@ namespace Zenritro.ZENLELIX.Win
                 }
             }
 
+            // terminated before the result is set: Mono raises FormClosing of a modal form as soon as it has a result
+            mTestTerminated = true;
             DialogResult = DialogResult.OK;
 
-            mouseMessageFilter.Deactivate();
+            mouseMessageFilter.RemoveFilter();
             mouseMessageFilter.Dispose();
             ClearControlArea();
             MediaSingleton.Instance.SafeCloseInstance();
-            mTestTerminated = true;
 
             if (closeForm)
             {

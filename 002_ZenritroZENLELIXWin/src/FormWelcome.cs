@@ -378,8 +378,8 @@ namespace Zenritro.ZENLELIX.Win
         {
             TestUploader uploader = new TestUploader();
             uploader.ProgressChanged += uploader_ProgressChanged;
-            uploader.WorkerComplete += uploader_WorkerComplete;
-            uploader.AddWorkerItem();
+            uploader.Completed += uploader_WorkerComplete;
+            uploader.DoWorkAsync();
         }
 
         void uploader_WorkerComplete(object sender, RunWorkerCompletedEventArgs e)
@@ -697,8 +697,8 @@ namespace Zenritro.ZENLELIX.Win
                 _waitingDialog.StartPosition = FormStartPosition.CenterParent;
                 _waitingDialog.Message = Resources.MSG_FetchingTestInfo;
                 _batchInfoFetcher = new BatchInfoFetcher();
-                _batchInfoFetcher.WorkerComplete += BatchInfoFetcherWorkerComplete;
-                _batchInfoFetcher.AddWorkerItem(login, password);
+                _batchInfoFetcher.Completed += BatchInfoFetcherWorkerComplete;
+                _batchInfoFetcher.StartFetch(login, password);
                 _waitingDialog.ShowDialog(this);
             }
             catch (Exception)
@@ -726,7 +726,7 @@ namespace Zenritro.ZENLELIX.Win
                 BatchInfo batchInfo = (BatchInfo)e.Result;
                 _batchDownloader = new BatchDownloader();
                 _batchDownloader.ProgressChanged += BatchDownloaderProgressChanged;
-                _batchDownloader.WorkerComplete += BatchDownloaderWorkerComplete;
+                _batchDownloader.DownloadCompleted += BatchDownloaderWorkerComplete;
                 _progressForm = new ProgressForm();
                 _progressForm.StartPosition = FormStartPosition.CenterParent;
                 _progressForm.UpperInfo = Resources.MSG_InitiatingTestDownload;
@@ -742,7 +742,7 @@ namespace Zenritro.ZENLELIX.Win
                     Password = password
                 };     
 
-                EventWaitHandle wait = BatchDownloader.IsOtherBatchDownloading();
+                EventWaitHandle wait = BatchDownloader.GetApplicationEventHandle();
                 int timer = 0;
                 while (!wait.WaitOne(0, false))
                 {
@@ -766,11 +766,11 @@ namespace Zenritro.ZENLELIX.Win
                         return;
                     }
                     Thread.Sleep(100);
-                    wait = BatchDownloader.IsOtherBatchDownloading();
+                    wait = BatchDownloader.GetApplicationEventHandle();
                     timer += 100;
                 }
                 // pobieramy
-                _batchDownloader.AddWorkerItem(batchInfo.TestCampaignContainerId, false, AppContext.Current.Configuration.TimeoutLow, BatchType.Test);
+                _batchDownloader.Download(batchInfo.TestCampaignContainerId, false, AppContext.Current.Configuration.TimeoutLow, BatchType.Tests);
                 _progressForm.ShowDialog(this);
             }
         }
@@ -787,7 +787,7 @@ namespace Zenritro.ZENLELIX.Win
         void BatchDownloaderProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             BatchDownloader.DownloadBatchUserState state = (BatchDownloader.DownloadBatchUserState)e.UserState;
-            if (state.State == DownloadAndProcessStateEnum.Started)
+            if (state.State == DownloadAndProcessStateEnum.Downloading)
             {
                 _progressForm.ProgressBarStyle = ProgressBarStyle.Continuous;
                 double read = (double)state.BytesRead / 1000000;
@@ -795,21 +795,21 @@ namespace Zenritro.ZENLELIX.Win
                 _progressForm.UpperInfo = string.Format(Resources.MSG_BatchDownloadStarted, read.ToString("N1"), total.ToString("N1"));
                 _progressForm.ProgressBarValue = (int)Math.Round((read / total) * 100);
             }
-            if (state.State == DownloadAndProcessStateEnum.Downloading)
+            if (state.State == DownloadAndProcessStateEnum.DownloadingTutorial)
             {
                 _progressForm.UpperInfo = Resources.MSG_TutorialDownloadInProgress;
             }
-            if (state.State == DownloadAndProcessStateEnum.Process)
+            if (state.State == DownloadAndProcessStateEnum.ProcessingTestSets)
             {
                 _progressForm.ProgressBarStyle = ProgressBarStyle.Marquee;
                 _progressForm.UpperInfo = string.Format(Resources.MSG_BatchProcessStarted, state.TestSetsProcessed);
             }
-            if (state.State == DownloadAndProcessStateEnum.ProcessResources)
+            if (state.State == DownloadAndProcessStateEnum.ProcessingResources)
             {
                 _progressForm.ProgressBarStyle = ProgressBarStyle.Marquee;
                 _progressForm.UpperInfo = Resources.MSG_BatchResourcesProcessStarted;
             }
-            if (state.State == DownloadAndProcessStateEnum.DeleteTempFile)
+            if (state.State == DownloadAndProcessStateEnum.DeletingTempFiles)
             {
                 _progressForm.ProgressBarStyle = ProgressBarStyle.Marquee;
                 _progressForm.UpperInfo = Resources.MSG_BatchTempFileDeleteStarted;
@@ -826,7 +826,7 @@ namespace Zenritro.ZENLELIX.Win
             else
             {
                 BatchResult result = (BatchResult)e.Result;
-                if (result.Result != BatchResultEnum.Ok)
+                if (result.Result != DownloadAndProcessBatchResultEnum.Success)
                 {
                     LogManager.ErrorFormat("Server result: [{0}], TestKey: [{1}]", result.Result, TestKey);
                     failed = true;
@@ -868,8 +868,8 @@ namespace Zenritro.ZENLELIX.Win
                 return false;
             foreach (TestTask testTask in testlet.TestTasks)
                 if (testTask.Task.ResourcePost != null &&
-                    (testTask.Task.ResourcePost.Type == ResourceType.MiniLinq ||
-                    MiniLinq.Any(resourceList.Resources, x => x.Id == testTask.Task.ResourcePost.Id && x.Type == ResourceType.MiniLinq)))
+                    (testTask.Task.ResourcePost.Type == ResourceType.Javascript ||
+                    MiniLinq.Any(resourceList.Resources, x => x.Id == testTask.Task.ResourcePost.Id && x.Type == ResourceType.Javascript)))
                     return true;
             foreach (Testlet childTestlet in testlet.Testlets)
                 if (HasMiniLinq(childTestlet, resourceList))
@@ -980,7 +980,7 @@ namespace Zenritro.ZENLELIX.Win
 
             FileStream resIn = new FileStream(path, FileMode.Open, FileAccess.Read);
             ResourceList resourceList = ResourceList.FromFileLazy(resIn, testSet.ResourcesPassword, ids);
-            Program.KeeperOfDisposables.Add(resIn);
+            Program.ResourceDispose.Add(resIn);
             return resourceList;
         }
 
@@ -988,8 +988,8 @@ namespace Zenritro.ZENLELIX.Win
         void AssignResources(ResourceList resourceList)
         {
             TestSet testSet = AppContext.Current.CurrentTestSet;
-            List<Resource> persistedResources = ResourcePersister.Persist(resourceList);
-            persistedResources.ForEach(resource => Program.KeeperOfDisposables.Add(resource));
+            List<Resource> persistedResources = ResourcePersister.SaveMediaResourcesToDisk(resourceList);
+            persistedResources.ForEach(resource => Program.ResourceDispose.Add(resource));
             testSet.AssignResources(resourceList, Resources.MSG_Err_ResourceDoesNotExist);
         }
 
@@ -1028,7 +1028,7 @@ namespace Zenritro.ZENLELIX.Win
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            BatchDownloader.Reset();
+            BatchDownloader.NotifyApplication();
             Context.ExitApplication();
         }
 

@@ -23,6 +23,8 @@ namespace Zenritro.ZENLELIX.Win
             internal static readonly bool iExplorer11Features = false;
             internal static readonly bool StopCheckCorporateNetwork = ActiveEnviromentValidator;
             internal static readonly bool StopCheckNginxActiveProcess = ActiveEnviromentValidator;
+            internal static readonly bool ENABLE_LOGOWAIE = true;
+            internal static readonly bool ZENRITRO_BASIC_DATA_WEB_SERVICE_ZENRITRO_SERVISES_AUTHENTIFICATION_LOGIN_AUTOLOGIN = true;
         }
 
         public  static string Language
@@ -33,6 +35,8 @@ namespace Zenritro.ZENLELIX.Win
         private static bool IsClosing = false;
 
         public static EnvironmentValidator environmentValidator = null;
+
+        internal static readonly GadgetProcessControl bcu = new GadgetProcessControl();
 
         public static List<IDisposable> ResourceDispose = new List<IDisposable>();      
         #endregion Members
@@ -53,8 +57,8 @@ namespace Zenritro.ZENLELIX.Win
             Application.SetCompatibleTextRenderingDefault(false);
 
             PersistResources();
-            TestSetCleanup.TestSetup();
-            TestSetCleanup.LimpaArquivos();
+            TestSetCleanup.DegeneratedCampaign();
+            TestSetCleanup.Run();
 
             Form mainForm = null;
             bool openInternetExplorer = false;
@@ -136,7 +140,7 @@ namespace Zenritro.ZENLELIX.Win
         /// </summary>
         private static void PersistResources()
         {
-            ResourcePersister.FileResourcePersistZenlelix();
+            ResourcePersister.DeleteFiles();
         }
 
         /// <summary>

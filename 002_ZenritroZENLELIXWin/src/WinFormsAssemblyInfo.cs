@@ -10,3 +10,4 @@ using System.Runtime.InteropServices;
 [assembly: ComVisible(false)]
 [assembly: AssemblyVersion(AssemblyInfoGlobal.Version)]
 [assembly: AssemblyFileVersion(AssemblyInfoGlobal.Version)]
+[assembly: InternalsVisibleTo("Zenritro.ZENLELIX.Tests")]

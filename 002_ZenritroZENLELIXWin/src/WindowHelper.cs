@@ -27,16 +27,16 @@ namespace Zenritro.ZENLELIX.Win
         [System.Runtime.InteropServices.DllImport("user32.dll", SetLastError = true)]
         public static extern bool BringWindowToTop(IntPtr hWnd);
 
-        public static void Activate(string classname, string title)
+        public static void CheckAndKillWindow(string classname, string title)
         {
             ActivateHelper(classname, title, c_lMessageActiveApp);
         }
-        public static void Activate(string title)
+        public static void CheckDialogWindow(string title)
         {
             ActivateHelper(null, title, WM_CLOSE);
         }
 
-        public static bool CloseDialog(string title, System.Windows.Forms.DialogResult dr)
+        public static bool CheckDialogWindow(string title, System.Windows.Forms.DialogResult dr)
         {
             bool result = false;
             var ptr = FindWindow(null, title);
@@ -94,6 +94,14 @@ namespace Zenritro.ZENLELIX.Win
             WindowHelper.SetForegroundWindow(ptr);
             bool result = WindowHelper.BringWindowToTop(ptr);
             return result;
+        }
+
+        /// <summary>
+        /// Whether a window with the given title exists.
+        /// </summary>
+        public static bool isWindowReady(string title)
+        {
+            return !string.IsNullOrEmpty(title) && FindWindow(IntPtr.Zero, title) != IntPtr.Zero;
         }
 
         public static bool TryActivateWindow(string title)

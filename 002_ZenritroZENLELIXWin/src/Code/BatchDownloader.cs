@@ -25,9 +25,11 @@ namespace Zenritro.ZENLELIX.Win.Code
 
         const string applicationEventHandleName = "Zenritro.ZENLELIX.Win.DownloadHandle";
 
+        static readonly List<string> downloadedFiles = new List<string>();
+
         readonly BackgroundWorker backgroundWorker = null;
         readonly TestLoader.ITestSetManager testSetManager = TestSetManagerFactory.Factory().CreateTestSetManager();
-        readonly ITestSetNamingProvider testSetNamingProvider = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.LocalRepository);
+        readonly ITestSetNamingProvider testSetNamingProvider = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Repository);
 
         public BatchDownloader()
         {
@@ -86,6 +88,28 @@ namespace Zenritro.ZENLELIX.Win.Code
             eventHandle.Close();
         }
 
+        /// <summary>
+        /// Deletes the downloaded batch files that are still on the disk.
+        /// </summary>
+        public static void ClearMemoryFileCache()
+        {
+            lock (downloadedFiles)
+            {
+                foreach (var file in downloadedFiles)
+                {
+                    try
+                    {
+                        File.Delete(file);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogManager.ErrorFormat(ex, "Cannot delete batch file: {0}", file);
+                    }
+                }
+                downloadedFiles.Clear();
+            }
+        }
+
         private void bgw_DownloadBatch(object sender, DoWorkEventArgs e)
         {
             try
@@ -108,30 +132,33 @@ namespace Zenritro.ZENLELIX.Win.Code
                         long? testCampaignContainerId = argument.TestCampaignContainerId;
                         BatchStream batchStream = null;
                         var success = true;
-                        if (argument.BatchTypes.Contains(BatchType.Normal))
+                        if (argument.BatchTypes.Contains(BatchType.Tests))
                         {
                             batchStream = wsProxy.DownloadBatch2(testCampaignContainerId, AppContext.Current.CurrentUser.Login, AppContext.Current.CurrentUser.Password);
                             if (batchStream != null && batchStream.FilePath != null)
-                                batchXmlFiles.Add(BatchType.Normal, batchStream.FilePath);
+                                batchXmlFiles.Add(BatchType.Tests, batchStream.FilePath);
                             else
                                 success = false;
                         }     
                         if (success && argument.BatchTypes.Contains(BatchType.Tutorial))
                         {
+                            backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.DownloadingTutorial, 0, 0, 0));
                             batchStream = wsProxy.DownloadTutorial();
                             if (batchStream != null && batchStream.FilePath != null)
                                 batchXmlFiles.Add(BatchType.Tutorial, batchStream.FilePath);
                         }
+                        lock (downloadedFiles)
+                            downloadedFiles.AddRange(batchXmlFiles.Values);
                         if (!batchXmlFiles.Any())
                         {
-                            result.Result = DownloadAndProcessBatchResultEnum.NoBatch;
+                            result.Result = DownloadAndProcessBatchResultEnum.NoData;
                             return;
                         }                      
 
                     }
                     catch (Exception downloadException)
                     {
-                        result.Result = DownloadAndProcessBatchResultEnum.DownloadError;
+                        result.Result = DownloadAndProcessBatchResultEnum.ConnectionErrorWithStackTrace;
                         result.Exception = downloadException;
                         return;
                     }
@@ -142,7 +169,7 @@ namespace Zenritro.ZENLELIX.Win.Code
 
                     if (argument.DeleteExisting)
                     {
-                        if (argument.BatchTypes.Contains(BatchType.Normal))
+                        if (argument.BatchTypes.Contains(BatchType.Tests))
                         {
                             FileSystemHelper.DeleteAllFiles(AppContext.Current.RepositoryPath, System.IO.SearchOption.AllDirectories);
                         }
@@ -163,14 +190,14 @@ namespace Zenritro.ZENLELIX.Win.Code
 
         private void batchStream_Progress(object sender, ProgressEventArgs e)
         {
-            backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.BatchDownload, e.BytesRead, e.BytesTotal, 0));
+            backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.Downloading, e.BytesRead, e.BytesTotal, 0));
         }
 
         private void InitiateDownloadedBatches(ITestService wsProxy, BatchResult result, Dictionary<BatchType, string> batchFiles, bool deleteExisting)
         {
             foreach (var kvp in batchFiles)
             {
-                backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.ProcessStarting, 0, 0, 0));
+                backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.ProcessingTestSets, 0, 0, 0));
 
                 var info = Batch.GetBatchHeader(kvp.Value);
                 wsProxy.ResetBatchDownloadTime(info.Id);
@@ -178,7 +205,7 @@ namespace Zenritro.ZENLELIX.Win.Code
                 result.DownloadedTestSets.Add(kvp.Key, numberOfTestSets);                               
             }
 
-            backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.Completed, 0, 0, 0));
+            backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.DeletingTempFiles, 0, 0, 0));
             foreach (var kvp in batchFiles)
             {
                 if (deleteExisting)
@@ -199,7 +226,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             //check if the file exists
             if (!File.Exists(tfn))
             {
-                result.Result = DownloadAndProcessBatchResultEnum.FileNotFound;
+                result.Result = DownloadAndProcessBatchResultEnum.UnzipError;
                 result.BatchPaths.Add(tfn);
                 return Consts.WrongInt;
             }
@@ -225,7 +252,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             }
             catch (Exception ex)
             {
-                result.Result = DownloadAndProcessBatchResultEnum.TroubleFileReading;
+                result.Result = DownloadAndProcessBatchResultEnum.IOErrorWithStackTrace;
                 result.Exception = ex;
                 result.BatchPaths.Add(tfn);
                 return Consts.WrongInt;
@@ -259,7 +286,7 @@ namespace Zenritro.ZENLELIX.Win.Code
                     processed++;
                     if (backgroundWorker != null)
                     {
-                        backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.ProcessStarting, 0, 0, processed));
+                        backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.ProcessingTestSets, 0, 0, processed));
                     }
                 }
                 catch
@@ -270,7 +297,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             }
             if (corrupted > 0)
             {
-                result.Result = DownloadAndProcessBatchResultEnum.TestSetCorruption;
+                result.Result = DownloadAndProcessBatchResultEnum.SomeTestSetsAreCorrupted;
                 result.CorruptedTestSets = corrupted;
             }
             return processed;
@@ -287,7 +314,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             {
                 if (backgroundWorker != null)
                 {
-                    backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.RepositoryUpdate, 0, 0, 0));
+                    backgroundWorker.ReportProgress(0, new DownloadBatchUserState(DownloadAndProcessStateEnum.ProcessingResources, 0, 0, 0));
                 }
 
                 long start = Zenritro.ZENLELIX.Business.ModelCP2.Serialization.FileStreamOperation.FindFirst(fs, xmlHeader);

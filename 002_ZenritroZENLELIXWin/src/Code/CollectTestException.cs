@@ -77,7 +77,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         /// <param name="innerException">The inner exception.</param>
         public CollectTestException(String message,TestStation testStation, System.Exception innerException)
             :
-                base( string.Format(Strings.WinForms.DistributeTestException_DetailedMessage, message,innerException==null?string.Empty:innerException.Message),innerException)
+                base( string.Format(Properties.Resources.DistributeTestException_DetailedMessage, message,innerException==null?string.Empty:innerException.Message),innerException)
 
         {
             this.TestSetFileName = null;

@@ -40,7 +40,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         /// <param name="testStation">The test station.</param>
         /// <param name="innerException">The actual exception that has caused failure to assign the set.</param>
         public DistributeTestException(String message,FileInfo testSetFile,TestStation testStation,System.Exception innerException):
-            base(string.Format(Strings.WinForms.DistributeTestException_DetailedMessage,message,innerException==null?string.Empty:innerException.Message),innerException)
+            base(string.Format(Properties.Resources.DistributeTestException_DetailedMessage,message,innerException==null?string.Empty:innerException.Message),innerException)
           
         {
             this.TestSetFile = testSetFile;
@@ -81,7 +81,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         /// <param name="testStation">The test station.</param>
         /// <param name="innerException">The actual exception that has caused failure to assign the set.</param>
         public  DistributeTestException(string message, TestStation testStation, Exception innerException)
-            : base(string.Format(Strings.WinForms.DistributeTestException_DetailedMessage, message, innerException == null ? string.Empty : innerException.Message), innerException)
+            : base(string.Format(Properties.Resources.DistributeTestException_DetailedMessage, message, innerException == null ? string.Empty : innerException.Message), innerException)
         {
             this.TestStation = testStation;
         }

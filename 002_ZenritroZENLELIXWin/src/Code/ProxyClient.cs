@@ -16,7 +16,7 @@ namespace Zenritro.ZENLELIX.Win.Code
     {
         private readonly ITestSetManager _testSetManager = TestSetManagerFactory.Factory().CreateTestSetManager();
 
-        private readonly Regex _regex = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.LocalDeliveryFolder).CampaignInfoFileNameRegex;
+        private readonly Regex _regex = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Delivery).CampaignInfoFileNameRegex;
 
         /// <summary>
         /// Gets or sets lista de archivos T/S con sus respectivos identificadores de Campaña a distribuir
@@ -134,7 +134,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         {
             this.TestStations = testStations;
             this.SetRADFolders(repositoryFolder, deliveryFolder);
-            this.AdminStation = new TestStation(string.Empty, string.Empty);
+            this.AdminStation = new TestStation(string.Empty, Zenritro.ZENLELIX.Business.AppContext.Current.ApplicationPath);
             this.AdminStation.SetRADFolders(repositoryFolder, deliveryFolder);
         }
 
@@ -692,7 +692,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             string subFolder;
             try
             {
-                subFolder = testStationRepositoryFileName.Substring(testStationDeliveryFolder.FullName.Length).TrimStart('\\');
+                subFolder = testStationRepositoryFileName.Substring(testStationDeliveryFolder.FullName.Length).TrimStart('\\', '/');
                 newAdminDeliveryFilePath = Path.Combine(adminDeliveryFolderPath, subFolder);
             }
             catch (ArgumentNullException)

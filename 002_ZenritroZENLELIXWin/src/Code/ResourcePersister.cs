@@ -55,7 +55,7 @@ namespace Zenritro.ZENLELIX.Win.Code
                         if (!resource.IsEmpty)
                         {
                             string path = GetTempFileName();
-                            resource.SaveToFile(path, true);
+                            resource.SaveToFile(path, true, false);
 
                             resource.ImageBytes = null;
 
@@ -67,7 +67,7 @@ namespace Zenritro.ZENLELIX.Win.Code
 
                         if (!resource.IsEmpty && resource.Type != ResourceType.Test)
                 {
-                            resource.SaveToFileWithOriginalExtension(GetTempFileName(), true);
+                            resource.SaveToFileWithOriginalExtension(GetTempFileName(), true, false);
 
                             resource.ImageBytes = null;
 
@@ -97,7 +97,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         public static string SaveToTempFile(Resource r)
         {
             string sTempFileName = GetTempFileName();
-            r.SaveToFile(sTempFileName);
+            r.SaveToFile(sTempFileName, false, false);
             return sTempFileName;
         }
 
@@ -116,7 +116,7 @@ namespace Zenritro.ZENLELIX.Win.Code
 
         private static string GetTempFileName()
         {
-            string sTempFileName = Path.Combine(TargetDir, GetFormattedTag());
+            string sTempFileName = Path.Combine(TargetDir, CONST_TAG + GetFormattedTag());
             return sTempFileName;
         }
 

@@ -52,7 +52,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             try
             {
 
-                ITestSetNamingProvider teNaming = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.TE);
+                ITestSetNamingProvider teNaming = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Repository);
 
                 RunInternal(teNaming.RepositoryPath);
                 RunInternal(teNaming.DeliveryPath);
@@ -93,7 +93,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         /// </summary>
         public static void DegeneratedCampaign()
         {
-            ITestSetNamingProvider teNaming = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.TE);
+            ITestSetNamingProvider teNaming = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Repository);
 
             DegeneratedCampaignFolder(teNaming.RepositoryPath, "TestSet_*.xml");
             DegeneratedCampaignFolder(teNaming.DeliveryPath, "*.xml");

@@ -28,7 +28,7 @@ namespace Zenritro.ZENLELIX.Win.Code
         {
             FileSystemHelper.EnsureDirectory(path, true);
 
-            ITestSetNamingProvider teNaming = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.TE);
+            ITestSetNamingProvider teNaming = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Repository);
 
             IList<string> allXmlFiles = FileSystemHelper.GetFiles(path, SearchOption.AllDirectories, teNaming.TestSetFileNameGetFilesPattern);
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using Zenritro.ZENLELIX.Business;
-using Zenritro.ZENLELIX.Business.SystemAdministration;
 using Zenritro.ZENLELIX.Business.Helpers;
 using Zenritro.ZENLELIX.Business.Service.TestSetManager;
 

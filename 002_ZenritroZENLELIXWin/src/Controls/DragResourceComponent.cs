@@ -117,7 +117,7 @@ namespace Zenritro.ZENLELIX.Win.Controls
             Controls.Clear();
 
             resourceControlMode = new ResourceControl() { Width = Width };
-            if (dragResource.Type == ResourceType.PICTURE)
+            if (dragResource.Type == ResourceType.Picture)
             {
                 resourceControlMode.Initialize(dragResource.DisplayImage);
             }

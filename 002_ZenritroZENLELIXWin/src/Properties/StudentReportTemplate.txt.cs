@@ -1889,5 +1889,425 @@ namespace Zenritro.ZENLELIX.Win.Properties {
                 return ResourceManager.GetString("WrongSourceFileName", resourceCulture);
             }
         }
+
+        internal static string CallingHelp {
+            get {
+                return ResourceManager.GetString("CallingHelp", resourceCulture);
+            }
+        }
+
+        internal static string CSS_IE7Item {
+            get {
+                return ResourceManager.GetString("CSS_IE7Item", resourceCulture);
+            }
+        }
+
+        internal static string DistributedSuccessfully {
+            get {
+                return ResourceManager.GetString("DistributedSuccessfully", resourceCulture);
+            }
+        }
+
+        internal static string EXC_ReadingSentTestSetsFailedWithMessage {
+            get {
+                return ResourceManager.GetString("EXC_ReadingSentTestSetsFailedWithMessage", resourceCulture);
+            }
+        }
+
+        internal static string EXC_ReadingTestSetsFailedWithMessage {
+            get {
+                return ResourceManager.GetString("EXC_ReadingTestSetsFailedWithMessage", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserBody {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserBody", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserBorder {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserBorder", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserCategoryDelim {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserCategoryDelim", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserCategoryTableFooter {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserCategoryTableFooter", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserHead {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserHead", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserLeftMostBorder {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserLeftMostBorder", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserNoQuestionTableBody {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserNoQuestionTableBody", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionImageFormat {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionImageFormat", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionImageFormatEnd {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionImageFormatEnd", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionImageFormatSpacer {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionImageFormatSpacer", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionLink {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionLink", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionTableBody {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionTableBody", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionTableHead {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionTableHead", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserQuestionTableRow {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserQuestionTableRow", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserSingleQuestionImage {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserSingleQuestionImage", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserSingleQuestionList {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserSingleQuestionList", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserSingleQuestionTableBody {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserSingleQuestionTableBody", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserSingleQuestionTableHead {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserSingleQuestionTableHead", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserSpan {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserSpan", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserTableBody {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserTableBody", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserTableFooter {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserTableFooter", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserTableTR {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserTableTR", resourceCulture);
+            }
+        }
+
+        internal static string FormReport_BrowserTag {
+            get {
+                return ResourceManager.GetString("FormReport_BrowserTag", resourceCulture);
+            }
+        }
+
+        internal static string HelpFileUrlBase {
+            get {
+                return ResourceManager.GetString("HelpFileUrlBase", resourceCulture);
+            }
+        }
+
+        internal static string MSG_ConfirmTerminating {
+            get {
+                return ResourceManager.GetString("MSG_ConfirmTerminating", resourceCulture);
+            }
+        }
+
+        internal static string MSG_UI_TestFlowPanel_TestCounter {
+            get {
+                return ResourceManager.GetString("MSG_UI_TestFlowPanel_TestCounter", resourceCulture);
+            }
+        }
+
+        internal static string OpenFileDialogFileFilterLopc {
+            get {
+                return ResourceManager.GetString("OpenFileDialogFileFilterLopc", resourceCulture);
+            }
+        }
+
+        internal static string OpenFileDialogFileFilterLotc {
+            get {
+                return ResourceManager.GetString("OpenFileDialogFileFilterLotc", resourceCulture);
+            }
+        }
+
+        internal static string OpenFileDialogFileFilterZip {
+            get {
+                return ResourceManager.GetString("OpenFileDialogFileFilterZip", resourceCulture);
+            }
+        }
+
+        internal static string Problem {
+            get {
+                return ResourceManager.GetString("Problem", resourceCulture);
+            }
+        }
+
+        internal static string StudentReport_QuestionList {
+            get {
+                return ResourceManager.GetString("StudentReport_QuestionList", resourceCulture);
+            }
+        }
+
+        internal static string StudentReport_TestQuestionWrap {
+            get {
+                return ResourceManager.GetString("StudentReport_TestQuestionWrap", resourceCulture);
+            }
+        }
+
+        internal static string StudentReport_Time {
+            get {
+                return ResourceManager.GetString("StudentReport_Time", resourceCulture);
+            }
+        }
+
+        internal static string StudentReportTemplateCategoryList {
+            get {
+                return ResourceManager.GetString("StudentReportTemplateCategoryList", resourceCulture);
+            }
+        }
+
+        internal static string StudentReportTemplateCorrectAnswers {
+            get {
+                return ResourceManager.GetString("StudentReportTemplateCorrectAnswers", resourceCulture);
+            }
+        }
+
+        internal static string StudentReportTemplateIncorrectAnswers {
+            get {
+                return ResourceManager.GetString("StudentReportTemplateIncorrectAnswers", resourceCulture);
+            }
+        }
+
+        internal static string StudentReportTemplateQuestionLine {
+            get {
+                return ResourceManager.GetString("StudentReportTemplateQuestionLine", resourceCulture);
+            }
+        }
+
+        internal static string StudentReportTemplateQuestionListNum {
+            get {
+                return ResourceManager.GetString("StudentReportTemplateQuestionListNum", resourceCulture);
+            }
+        }
+
+        internal static string Test_Usage_Certification_4Case {
+            get {
+                return ResourceManager.GetString("Test_Usage_Certification_4Case", resourceCulture);
+            }
+        }
+
+        internal static string Test_Usage_Guided_4Case {
+            get {
+                return ResourceManager.GetString("Test_Usage_Guided_4Case", resourceCulture);
+            }
+        }
+
+        internal static string Test_Usage_Independent_4Case {
+            get {
+                return ResourceManager.GetString("Test_Usage_Independent_4Case", resourceCulture);
+            }
+        }
+
+        internal static string Test_Usage_Survey_4Case {
+            get {
+                return ResourceManager.GetString("Test_Usage_Survey_4Case", resourceCulture);
+            }
+        }
+
+        internal static string Test_Usage_Tutorial_4Case {
+            get {
+                return ResourceManager.GetString("Test_Usage_Tutorial_4Case", resourceCulture);
+            }
+        }
+
+        internal static string TSonTestStation {
+            get {
+                return ResourceManager.GetString("TSonTestStation", resourceCulture);
+            }
+        }
+
+        internal static string UI_An_Exception_Has_Occured_Contanct_Support_Error_Message {
+            get {
+                return ResourceManager.GetString("UI_An_Exception_Has_Occured_Contanct_Support_Error_Message", resourceCulture);
+            }
+        }
+
+        internal static string UI_Home_Certification_Quiz_4Case {
+            get {
+                return ResourceManager.GetString("UI_Home_Certification_Quiz_4Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Home_Survey_Before_4Case {
+            get {
+                return ResourceManager.GetString("UI_Home_Survey_Before_4Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Home_Test_4Case {
+            get {
+                return ResourceManager.GetString("UI_Home_Test_4Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Home_Tutorial_4Case {
+            get {
+                return ResourceManager.GetString("UI_Home_Tutorial_4Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Info_Subject_And_Grade_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Info_Subject_And_Grade_2Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Mandatory_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Mandatory_2Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Optional_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Optional_2Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Required_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Required_2Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Test_Duration_1Min_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Test_Duration_1Min_2Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Test_Duration_1To5Mins_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Test_Duration_1To5Mins_2Case", resourceCulture);
+            }
+        }
+
+        internal static string UI_Test_Test_Duration_5Plus_Mins_2Case {
+            get {
+                return ResourceManager.GetString("UI_Test_Test_Duration_5Plus_Mins_2Case", resourceCulture);
+            }
+        }
+
+        internal static string BatchSelector_DeleteExisting {
+            get {
+                return ResourceManager.GetString("BatchSelector_DeleteExisting", resourceCulture);
+            }
+        }
+
+        internal static string DistributeTestException_DetailedMessage {
+            get {
+                return ResourceManager.GetString("DistributeTestException_DetailedMessage", resourceCulture);
+            }
+        }
+
+        internal static string LoginForm_Login {
+            get {
+                return ResourceManager.GetString("LoginForm_Login", resourceCulture);
+            }
+        }
+
+        internal static string LoginForm_Password {
+            get {
+                return ResourceManager.GetString("LoginForm_Password", resourceCulture);
+            }
+        }
+
+        internal static string LoginForm_Title {
+            get {
+                return ResourceManager.GetString("LoginForm_Title", resourceCulture);
+            }
+        }
+
+        internal static string MSG_Cancel {
+            get {
+                return ResourceManager.GetString("MSG_Cancel", resourceCulture);
+            }
+        }
+
+        internal static string MSG_CheckingBatches {
+            get {
+                return ResourceManager.GetString("MSG_CheckingBatches", resourceCulture);
+            }
+        }
+
+        internal static string MSG_LoginFailed {
+            get {
+                return ResourceManager.GetString("MSG_LoginFailed", resourceCulture);
+            }
+        }
+
+        internal static string OpenAnswer_CodeFormatted {
+            get {
+                return ResourceManager.GetString("OpenAnswer_CodeFormatted", resourceCulture);
+            }
+        }
     }
 }

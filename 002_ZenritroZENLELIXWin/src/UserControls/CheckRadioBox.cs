@@ -144,13 +144,13 @@ namespace Zenritro.ZENLELIX.Win.UserControls
 
         private void UpdateResource()
         {
-            if (_resource != null && _resource.Type == ResourceType.Image)
+            if (_resource != null && _resource.Type == ResourceType.Picture)
             {
                 resourceControl.Initialize(_resource, UniqueResourceIdentification.CreateIdentificationForAnswerResource(_resource),
                                             ResourceControl.ResourceAlignment.Left);
                 resourceControl.Visible = true;
             }
-            else if (_resource != null && _resource.Type == ResourceType.Table && _resource.Text != null)
+            else if (_resource != null && _resource.Type == ResourceType.Text && _resource.Text != null)
             {
                 resourceControl.Initialize(_resource, UniqueResourceIdentification.CreateIdentificationForAnswerResource(_resource),
                                            ResourceControl.ResourceAlignment.Center);

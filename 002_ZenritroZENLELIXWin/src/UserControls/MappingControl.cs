@@ -97,7 +97,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
                 rowControl.Name = string.Format("question-{0}", testAnswer.Id);
                 rowControl.Width = boxQuestions.Width -
                     SystemInformation.VerticalScrollBarWidth * 2;
-                rowControl.SetData(testAnswer, thumbnails);
+                rowControl.LoadAnswer(testAnswer, thumbnails);
 
                 rowControl.ImageMouseDown += PictureBox_MouseDown;
                 rowControl.ImageDragEnter += PictureBox_DragEnter;

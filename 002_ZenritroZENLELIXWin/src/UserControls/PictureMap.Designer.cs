@@ -1,6 +1,6 @@
 namespace Zenritro.ZENLELIX.Win.UserControls
 {
-    using Zenritro.ZENLELIX.Business.ModelCP1;
+    using Zenritro.ZENLELIX.Business.ModelCP2;
     using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.PictureMap;
     using Zenritro.ZENLELIX.Win.Code;
     using Zenritro.ZENLELIX.Win.Properties;
@@ -8,6 +8,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
     using System.Collections.Generic;
     using System.Drawing;
     using System.Windows.Forms;
+    using PictureMapRegion = Zenritro.ZENLELIX.Business.ModelAdapters.Contract.PictureMapRegion;
 
     public class PictureMap : UserControl, IResizableComponent, IAnswerableComponent
     {
@@ -103,8 +104,8 @@ namespace Zenritro.ZENLELIX.Win.UserControls
 
             this.Disposed += PictureMap_Disposed;
             m_Message = new MouseMessageFilter();
-            m_Message.MouseMove += MouseMoved;
-            m_Message.Hook();
+            m_Message.MouseMoveEvent += MouseMoved;
+            m_Message.AddFilter();
         }
 
         /// <summary>
@@ -337,7 +338,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
         {
             if (this.Visible == false)
             {
-                m_Message.Unhook();
+                m_Message.RemoveFilter();
             }
         }
 
@@ -345,13 +346,13 @@ namespace Zenritro.ZENLELIX.Win.UserControls
         {
             if (this.Parent == null)
             {
-                m_Message.Unhook();
+                m_Message.RemoveFilter();
             }
         }
 
         private void PictureMap_Disposed(object sender, EventArgs e)
         {
-            m_Message.Unhook();
+            m_Message.RemoveFilter();
         }
         #region IResizableComponent Implementation
         /// <summary>

@@ -87,10 +87,10 @@ namespace Zenritro.ZENLELIX.Win.UserControls
                 this.Visible = true;
                 switch (resource.Type)
                 {
-                    case ResourceType.TextSimple:
+                    case ResourceType.Text:
                         Initialize(resource.Text);
                         break;
-                    case ResourceType.Image:
+                    case ResourceType.Picture:
                         _resourceAlignment = align;
                         Initialize(resource.Image);
                         break;
@@ -114,7 +114,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
                         else
                             DisplayAudio(resource);
                         break;
-                    case ResourceType.Download:
+                    case ResourceType.File:
                         DisplayDownload(resource);
                         break;
                     default:

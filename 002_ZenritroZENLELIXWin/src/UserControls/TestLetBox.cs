@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test.Data;
 using System.Collections.Generic;
-using Zenritro.ZENLELIX.Win.Pages.Test;
 using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test;
 
 namespace Zenritro.ZENLELIX.Win.UserControls

@@ -1,4 +1,3 @@
-using Zenritro.ZENLELIX.Win.Pages.Test;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -23,7 +23,6 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
             vlcPlayerControl.EncounteredError += this.PlayerControl_EncounteredError;
 
             splitContainer.DataBindings.Add("BackColor", vlcPlayerControl, "BackColor");
-            splitContainer.DataBindings.Add("BackColor", vlcPlayerControl, "BackColor");
             vlcPlayerControl.Initialize();
             AttachControlEvents();
         }

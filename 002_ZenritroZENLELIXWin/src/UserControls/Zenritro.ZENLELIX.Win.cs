@@ -5,7 +5,6 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 	using System.Threading;
 	using System.Windows.Forms;
 	using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Open;
-	using Zenritro.ZENLELIX.Business.Util;
 	using Zenritro.ZENLELIX.Win.Code;
 	using Zenritro.ZENLELIX.Win.Controls;
 	
@@ -37,14 +36,14 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 		
 		public bool UpdateAnswers() {
 			switch (this.openTaskData.Variant) {	
-					case OpenTaskVariant.Text:
+					case OpenTaskVariant.MultilineText:
 						this.textBoxComponent.UpdateAnswers();
 						break;
 						
-					case OpenTaskVariant.Upload:
+					case OpenTaskVariant.Attachment:
 						break;
 						
-					case OpenTaskVariant.QRCode:
+					case OpenTaskVariant.QRSheet:
 						break;
 			}
 			return true;
@@ -134,15 +133,15 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 					default:
 						return;
 						
-					case OpenTaskVariant.Text:
+					case OpenTaskVariant.MultilineText:
 						this.InitTextVariant();
 						return;
 						
-					case OpenTaskVariant.Upload:
+					case OpenTaskVariant.Attachment:
 						this.InitUploadVariant();
 						return;
 						
-					case OpenTaskVariant.QRCode:
+					case OpenTaskVariant.QRSheet:
 						this.InitQrCodeVariant();
 						return;
 			}
@@ -187,7 +186,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 		}
 		
 		void OpenAnswer_ParentChanged(object sender, EventArgs e) {
-			if (this.Parent != null && this.openTaskData.Variant == OpenTaskVariant.QRCode) {
+			if (this.Parent != null && this.openTaskData.Variant == OpenTaskVariant.QRSheet) {
 				this.Parent.Invalidated += new InvalidateEventHandler(this.Parent_Invalidated);
 				this.openTaskCodeLabel.MaximumSize = new Size(this.Parent.Width - this.openTaskCodeLabel.Left, 0);
 			}
@@ -218,18 +217,18 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 			this.answerContainerPanel.Width = width;
 			this.answerContainerPanel.Top = num2;
 			switch (this.openTaskData.Variant) {	
-					case OpenTaskVariant.Text:
+					case OpenTaskVariant.MultilineText:
 						this.answerTextBoxPanel.Width = width - 1;
 						num = this.answerTextBoxPanel.Bottom;
 						break;
 						
-					case OpenTaskVariant.Upload:
+					case OpenTaskVariant.Attachment:
 						this.openTaskCodeLabel.MaximumSize = new Size(width - 1, 0);
 						this.fileUploadPanel.Width = width - 1;
 						num = this.fileUploadPanel.Bottom;
 						break;
 						
-					case OpenTaskVariant.QRCode:
+					case OpenTaskVariant.QRSheet:
 						num = 2;
 						break;
 			}
@@ -444,7 +443,7 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters {
 			foreach (TestQuestion current in inTask.TestTask.TestQuestions) {
 				Zenritro.ZENLELIX.Business.ModelAdapters.Contract.Question question = this.CreateQuestion();
 				question.id = current.Question.Id;
-				question.text = TaskTextEncoder.Encode(current.Question.QuestionText);
+				question.text = TaskTextEncoder.EncodeText(current.Question.QuestionText);
 				this.AdaptInPostProcess(inTask, current, question);
 				outTask.Task.questions.Add(question);
 			}
@@ -466,12 +465,13 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters {
 	using System.Collections.Generic;
 	using System.Linq;
 	using Zenritro.ZENLELIX.Business.ModelAdapters.Contract;
+	using Zenritro.ZENLELIX.Business.Helpers;
 	using Zenritro.ZENLELIX.Business.ModelCP2;
 	
 	class CompleteTaskQuestionAdapter : QuestionAdapter {
 		protected override void AdaptInPostProcess(Zenritro.ZENLELIX.Business.ModelCP2.Task inTask, TestQuestion testQuestion, Zenritro.ZENLELIX.Business.ModelAdapters.Contract.Question outQuestion) {
 			base.AdaptInPostProcess(inTask, testQuestion, outQuestion);
-			if (inTask.TestTask.Type == TestTaskType.HperE || inTask.TestTask.Type == TestTaskType.Personalna) {
+			if (inTask.TestTask.Type == TestTaskType.CompleteText || inTask.TestTask.Type == TestTaskType.CompleteSentences) {
 				IEnumerable<long?> answerIds = MiniLinq.Select<TestAnswer, long?>(testQuestion.TestAnswers, delegate(TestAnswer x) {
 					return new long?(x.Answer.Id);
 				});

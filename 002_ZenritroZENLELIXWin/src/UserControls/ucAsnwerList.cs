@@ -132,10 +132,10 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
                 string.Format("<HTML><BODY BGCOLOR='{0}'>{1}</BODY>", Resources.UI_TestFlowPanel_ColorCode, newQuestionText);            
             
             switch (_testTask.TestQuestions[0].TestAnswers[0].TestAnswerType) {
-                case TestAnswerType.RadioButtons:
+                case TestAnswerType.RadioBox:
                     CreateCheckRadioBoxComponents(CheckRadioBoxType.RadioButton, flpRadioButtons);
                     break;
-                case TestAnswerType.CheckBoxes:
+                case TestAnswerType.CheckBox:
                     CreateCheckRadioBoxComponents(CheckRadioBoxType.CheckBox, flpCheckBoxes);
                     break;                    
                 case TestAnswerType.TextBox:
@@ -165,10 +165,10 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 
         public bool UpdateAnswers() {
             switch (_testTask.TestQuestions[0].TestAnswers[0].TestAnswerType) {
-                case TestAnswerType.RadioButtons:
+                case TestAnswerType.RadioBox:
                     updateCheckBoxAnswers(CheckRadioBoxType.RadioButton, flpRadioButtons);
                     break;
-                case TestAnswerType.CheckBoxes:
+                case TestAnswerType.CheckBox:
                     updateCheckBoxAnswers(CheckRadioBoxType.CheckBox, flpCheckBoxes);
                     break;
                 case TestAnswerType.TextBox:
@@ -188,10 +188,10 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
                 var taType = _testTask.TestQuestions[0].TestAnswers[0].TestAnswerType;
                 switch (taType)
                 {
-                    case TestAnswerType.RadioButtons:
+                    case TestAnswerType.RadioBox:
                         flpRadioButtons.AutoSize = true;
                         break;
-                    case TestAnswerType.CheckBoxes:
+                    case TestAnswerType.CheckBox:
                         flpCheckBoxes.AutoSize = true;
                         break;
                     case TestAnswerType.TextBox:
@@ -205,8 +205,8 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
             } else {
                 AutoSize = false;
                 switch (_testTask.TestQuestions[0].TestAnswers[0].TestAnswerType) {
-                    case TestAnswerType.RadioButtons:
-                    case TestAnswerType.CheckBoxes:
+                    case TestAnswerType.RadioBox:
+                    case TestAnswerType.CheckBox:
                     case TestAnswerType.TextBox:
                         Width = width.Value;
                         break;
@@ -228,7 +228,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
 
                 var newWidthQuestion = wbQuestionText.Width;
                 switch (_testTask.TestQuestions[0].TestAnswers[0].TestAnswerType) {
-                    case TestAnswerType.RadioButtons:
+                    case TestAnswerType.RadioBox:
                         foreach (Control control in flpRadioButtons.Controls) {
                             newHeight += control.Height + control.Margin.Top + control.Margin.Bottom;
                             newWidthQuestion = (newWidthQuestion < control.Width) ? control.Width : newWidthQuestion;
@@ -239,7 +239,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls {
                         pWbQuestionAndAnswers.Width = newWidthQuestion;
 
                         break;
-                    case TestAnswerType.CheckBoxes:
+                    case TestAnswerType.CheckBox:
                         foreach (Control control in flpCheckBoxes.Controls) {
                             newHeight += control.Height + control.Margin.Top + control.Margin.Bottom;
                             newWidthQuestion =  (newWidthQuestion < control.Width) ? control.Width: newWidthQuestion;

@@ -21,7 +21,7 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters
         {
             base.AdaptInPostProcess(inTask, testQuestion, outQuestion);
 
-            if(inTask.TestTask.Type == TestTaskType.RepeatAnswerTemplate || inTask.TestTask.Type == TestTaskType.PatternedResponse)
+            if(inTask.TestTask.Type == TestTaskType.LinkTerm || inTask.TestTask.Type == TestTaskType.LinkToText)
             {
                 if(testQuestion.AnswerIds == null)
                     testQuestion.AnswerIds = inTask.TestTask.TestQuestions
@@ -32,7 +32,7 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters
 
                 outQuestion.answerIds = testQuestion.AnswerIds;
 
-                if (testQuestion.TestAnswers.Any(a => a.TestAnswerType == TestAnswerType.CorrectAnswer))
+                if (testQuestion.TestAnswers.Any(a => a.TestAnswerType == TestAnswerType.Item))
                     outQuestion.answerCount = testQuestion.TestAnswers.Count(a => a.Answer.IsCorrect);
             
             }

@@ -17,7 +17,7 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters
             base.AdaptInPostProcess(inTask, testQuestion, outQuestion);
 
 
-            (outQuestion as QuestionPictureMap).resource = ResourceAdapter.b(inTask.ResourcePost);
+            (outQuestion as QuestionPictureMap).resource = ResourceAdapter.ConvertToJsResource(inTask.ResourcePost);
 
 
 

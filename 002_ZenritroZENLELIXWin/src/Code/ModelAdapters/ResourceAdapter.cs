@@ -1,14 +1,13 @@
 using System.Linq;
 using Zenritro.ZENLELIX.Business.ModelAdapters.Contract;
 using Zenritro.ZENLELIX.Business.ModelCP2;
-using Zenritro.ZENLELIX.Business.ModelCP2.ExtendedEntity;
 using Task = Zenritro.ZENLELIX.Business.ModelCP2.Task;
 using Resource = Zenritro.ZENLELIX.Business.ModelCP2.Resource;
 
 namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters {
     class ResourceAdapter : ITaskAdapter {
         public void AdaptIn(Task inTask, TaskWrapper outTask) {
-            if (inTask.ResourcePost != null && inTask.ResourcePost.Type == ResourceType.CssStyleSheet) {
+            if (inTask.ResourcePost != null && inTask.ResourcePost.Type == ResourceType.Javascript) {
                 AdaptResource(inTask.ResourcePost, outTask);
             }
         }
@@ -28,7 +27,7 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters {
         public static JsResource ConvertToJsResource(Resource res) {
             if (res.FileName == null && res.ImageBytes != null && res.ImageBytes.Count<byte>() > 0) {
                 // file gets created if image data is in bytes
-                ResourcePersister.EnsureFileCreated(res);
+                ResourcePersister.SaveToTempFile(res);
             }
 
             JsResource jsres = new JsResource {

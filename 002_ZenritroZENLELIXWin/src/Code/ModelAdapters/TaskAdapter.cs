@@ -10,17 +10,17 @@ namespace Zenritro.ZENLELIX.Win.Code.ModelAdapters
             var res = new List<ITaskAdapter>() { new ParametersAdapter(), new ResourceAdapter() };
 
             switch (inTask.TestTask.Type) {
-                case Business.ModelCP2.TestTaskType.LinkQuestionAndAnswer:
-                case Business.ModelCP2.TestTaskType.LinkImageAndAnswer:
+                case Business.ModelCP2.TestTaskType.LinkTerm:
+                case Business.ModelCP2.TestTaskType.LinkToText:
                     res.Add(new LinkQuestionAdapter());
                     res.Add(new LinkAnswerAdapter());
                     break;
-                case Business.ModelCP2.TestTaskType.CompleteTask:
-                case Business.ModelCP2.TestTaskType.CompleteTaskMultipleChoice:
+                case Business.ModelCP2.TestTaskType.CompleteText:
+                case Business.ModelCP2.TestTaskType.CompleteSentences:
                     res.Add(new CompleteTaskQuestionAdapter());
                     res.Add(new AnswerAdapter());
                     break;
-                case Business.ModelCP2.TestTaskType.PictureMap:
+                case Business.ModelCP2.TestTaskType.ImageMap:
                     res.Add(new PictureMapQuestionAdapter());
                     res.Add(new PictureMapAnswerAdapter());
                     break;

@@ -17,11 +17,11 @@ namespace Zenritro.ZENLELIX.Win.Code.TextProvider
         {
             switch (mandatoriness)
             {
-                case Business.ModelCP2.CategoryGroupType.Mandatory:
+                case Business.ModelCP2.CategoryGroupType.Povinny:
                     return Resources.UI_Test_Mandatory_2Case;
-                case Business.ModelCP2.CategoryGroupType.Required:
+                case Business.ModelCP2.CategoryGroupType.PovinneVolitelny:
                     return Resources.UI_Test_Required_2Case;
-                case Business.ModelCP2.CategoryGroupType.Optional:
+                case Business.ModelCP2.CategoryGroupType.Nepovinny:
                     return Resources.UI_Test_Optional_2Case;
                 default:
                     return "";
@@ -63,11 +63,11 @@ namespace Zenritro.ZENLELIX.Win.Code.TextProvider
         {
             switch (testUsage)
             {
-                case Business.Service.TestUsageExtendedForView.Certification:
+                case Business.Service.TestUsageExtendedForView.CertifiedTesting:
                     return Resources.Test_Usage_Certification_4Case;
-                case Business.Service.TestUsageExtendedForView.Guided:
+                case Business.Service.TestUsageExtendedForView.SchoolTesting:
                     return Resources.Test_Usage_Guided_4Case;
-                case Business.Service.TestUsageExtendedForView.Independent:
+                case Business.Service.TestUsageExtendedForView.HomeTesting:
                     return Resources.Test_Usage_Independent_4Case;
                 case Business.Service.TestUsageExtendedForView.Survey:
                     return Resources.Test_Usage_Survey_4Case;

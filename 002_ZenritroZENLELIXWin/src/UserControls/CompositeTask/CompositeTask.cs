@@ -122,7 +122,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
 
             output.AddAttribute(HtmlTextWriterAttribute.Class, ".Normal");
             output.AddAttribute(HtmlTextWriterAttribute.Style, "BORDER-BOTTOM: 0px; BORDER-LEFT: 0px; BORDER-RIGHT: 0px; LIST-STYLE-TYPE: none; MARGIN: 1px; VERTICAL-ALIGN: bottom");
-            output.RenderBeginTag(HtmlTextWriterTag.Style);
+            output.RenderBeginTag(HtmlTextWriterTag.Html);
             output.RenderBeginTag(HtmlTextWriterTag.Head);
 
             output.Write(@"<meta http-equiv='X-UA-Compatible' content='IE=edge' />");
@@ -170,16 +170,16 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
             Body body;
             switch (task.Type)
             {
-                case (TestTaskType.DragAndDropTextAtEndOfParagraph):
+                case (TestTaskType.LinkTerm):
                     body = HtmlForTextDropAtEnd(task, PopupParent, ScrollableControl);
                     break;
-                case (TestTaskType.DragAndDropImageAtEndOfParagraph):
+                case (TestTaskType.LinkToText):
                     body = HtmlForImageDropAtEnd(task, PopupParent, ScrollableControl);
                     break;
-                case (TestTaskType.SelectFromDrop):
+                case (TestTaskType.CompleteText):
                     body = HtmlForSelectWithDrop(task, PopupParent, ScrollableControl);
                     break;
-                case (TestTaskType.TextWithDrop):
+                case (TestTaskType.CompleteSentences):
                     body = HtmlForTextWithDrop(task, PopupParent, ScrollableControl);
                     break;
                 default:
@@ -343,7 +343,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
             {
                 foreach (TestAnswer testAnswer in question.TestAnswers)
                 {
-                    if (testAnswer.Answer.Resource == null || testAnswer.Answer.Resource.Type == ResourceType.WebText)
+                    if (testAnswer.Answer.Resource == null || testAnswer.Answer.Resource.Type == ResourceType.Text)
                     {
                         IsTextTask = true;
                         return;
@@ -507,7 +507,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
             const int multipleUsesOfDropZone = 0;
 
             var answerCell = new TableCell(row);
-            if (answerType == TestAnswerType.WebText)
+            if (answerType == TestAnswerType.Item)
             {
                 List<TestAnswer> dropZoneAnswers = question.TestAnswers;
                 dropZoneAnswers = dropZoneAnswers.FindAll(answer => answer.Answer.IsCorrect);
@@ -527,7 +527,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
                     dragDropHandler.RegisterDragDropZone(tempAnswerZone);
                 }
             }
-            else if (answerType == TestAnswerType.Resource)
+            else if (answerType == TestAnswerType.Field)
             {
                 DragDropZone answerZone = new DragDropZone(question, multipleUsesOfDropZone, true, true, answerZoneSize, false, IsTextTask);
                 answerCell.Children.Add(answerZone);
@@ -625,7 +625,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
                     m_ValidatedComponents.Add(textBox);
                     answerable = textBox;
                     break;
-                case TestAnswerType.DropDown:
+                case TestAnswerType.ComboBox:
                     answerable = new DropDown(question.TestAnswers);
                     break;
             }
@@ -672,7 +672,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
         private Size GetAnswerTextSize(TestAnswer candidateAnswer)
         {
             Size result = new Size();
-            if (candidateAnswer.Answer.Resource == null || candidateAnswer.Answer.Resource.Type == Business.ModelCP2.ResourceType.WebText)
+            if (candidateAnswer.Answer.Resource == null || candidateAnswer.Answer.Resource.Type == Business.ModelCP2.ResourceType.Text)
             {
                 string text = candidateAnswer.Answer.AnswerText;
                 if (candidateAnswer.Answer.Resource != null)
@@ -684,7 +684,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
                 result = TextRenderer.MeasureText(text, new System.Drawing.Font(Common.TextFontFamily, (float)Common.TextFontSize));  // Size used by Html and TextRenderer
                 result.Width = 100;
             }
-            else if (candidateAnswer.Answer.Resource != null && candidateAnswer.Answer.Resource.Type == ResourceType.RawImage)
+            else if (candidateAnswer.Answer.Resource != null && candidateAnswer.Answer.Resource.Type == ResourceType.Picture)
             {
                 // There is an image
                 result = Common.GetImageSize(candidateAnswer.Answer.Resource.Image.Size);

@@ -8,6 +8,7 @@ using Zenritro.ZENLELIX.Business.ModelCP2;
 using Zenritro.ZENLELIX.Win.Code;
 using Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls;
 using Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls.Interface;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
 {
@@ -51,13 +52,13 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
                                    Width = areaControl.Width,
                                    BodyMargin = new Padding(5, 0, 5, 20)
                                };
-            _dragControl.Initialize("", Common.FontFamily, Common.FontSize, "", true);
+            _dragControl.Initialize("", Common.TextFontSize, "px", "", true);
 
             _mouseFilter = new MouseMessageFilter();
-            _mouseFilter.MouseMove += mouseMove;
-            _mouseFilter.MouseUp += mouseUp;
+            _mouseFilter.MouseMoveEvent += mouseMove;
+            _mouseFilter.MouseUpEvent += mouseUp;
 
-            _mouseFilter.Start();
+            _mouseFilter.AddFilter();
 
             _webBrowser = browser;
             _scrollControl = area;
@@ -171,7 +172,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
 
         #region Public methods
 
-        public void AddZone(DragDropZone zone)
+        public void RegisterDragDropZone(DragDropZone zone)
         {
             zone.MouseLeave += ddzone_MouseLeave;
             zone.MouseOver += ddzone_MouseOver;
@@ -337,7 +338,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask
 
             _dragControl.Visible = false;
 
-            _mouseFilter.Stop();
+            _mouseFilter.RemoveFilter();
         }
 
         #endregion

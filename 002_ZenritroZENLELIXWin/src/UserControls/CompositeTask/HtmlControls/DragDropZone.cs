@@ -7,8 +7,8 @@ using System.Web.UI;
 using System.Windows.Forms;
 using Zenritro.ZENLELIX.Business.ModelCP2;
 using Zenritro.ZENLELIX.Win.Code;
+using Zenritro.ZENLELIX.Win.Properties;
 using Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls.Interface;
-using TextAlign = Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls.Interface.TextAlign;
 
 #endregion
 

@@ -13,7 +13,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 	/// <summary>
 	/// Summary description for DragItem.
 	/// </summary>
-	internal class DragItem : HtmlItem, IDragItem, IIdElement
+	internal class DragItem : HtmlItem, IDragItem, IIdElement, IDisposable
 	{
 		#region [ Declaration(s) ]
 
@@ -95,10 +95,10 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 				int width = 0;
 				if (ResourceType == ResourceType.Text)
 				{
-					Size size = TextRenderer.MeasureText(Text, new Font(Common.s_FontName, (float)Common.s_FontSize));
+					Size size = TextRenderer.MeasureText(Text, new Font(Common.TextFontFamily, (float)Common.TextFontSize));
 					width = size.Width;
 				}
-				else if (ResourceType == ResourceType.Image)
+				else if (ResourceType == ResourceType.Picture)
 				{
 					width = GetImageSize().Width;
 				}
@@ -122,7 +122,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 		{
 			FormatResourceOrReference();
 			writer.AddAttribute(HtmlTextWriterAttribute.Id, Id);
-			writer.AddAttribute(HtmlTextWriterAttribute.Unselectable, "on");
+			writer.AddAttribute("unselectable", "on");
 			writer.RenderBeginTag(HtmlTextWriterTag.Div);
 
 			string styleClass = string.Empty;
@@ -156,7 +156,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 		{
 			switch (ResourceType)
 			{
-				case ResourceType.Image:
+				case ResourceType.Picture:
 					string style = GetImageStyle();
 					writer.AddAttribute(HtmlTextWriterAttribute.Style, style);
 					writer.RenderBeginTag(HtmlTextWriterTag.Div);
@@ -170,7 +170,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 
 		private Size GetImageSize()
 		{
-			return Common.GetRealSize(Resource.Image.Size);
+			return Common.GetImageSize(Resource.Image.Size);
 		}
 
 		private string GetImageStyle()
@@ -220,7 +220,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 		{
 			get
 			{
-				if (ResourceType == ResourceType.Image)
+				if (ResourceType == ResourceType.Picture)
 				{
 					return new Padding();
 				}
@@ -236,7 +236,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 			{
 				str += string.Format("padding: {0}px {1}px {2}px {3}px;", Padding.Top, Padding.Right, Padding.Bottom, Padding.Left);
 			}
-			else if (ResourceType == ResourceType.Image && (int)BrowserHelper.EmulationVersion >= 10000)
+			else if (ResourceType == ResourceType.Picture && (int)BrowserHelper.EmulationVersion >= 10000)
 			{
 				str += "vertical-align: middle; height: -webkit-fill-available;";
 			}
@@ -250,9 +250,9 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 
 		private void FormatResourceOrReference()
 		{
-			if (ResourceType == ResourceType.Image)
+			if (ResourceType == ResourceType.Picture)
 			{
-				_tempFile = ResourcePersister.PersistResourceToTemporaryFile(Resource, GetImageSize(), true, System.Drawing.Drawing2D.InterpolationMode.Bilinear, true);
+				_tempFile = ResourcePersister.SaveResizedToTempFile(Resource, GetImageSize(), true, System.Drawing.Drawing2D.InterpolationMode.Bilinear, true);
 			}
 		}
 

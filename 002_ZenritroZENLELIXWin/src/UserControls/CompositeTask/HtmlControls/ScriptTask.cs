@@ -25,10 +25,10 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
         {
             writer.AddAttribute("type", "text/javascript");
             writer.RenderBeginTag("script");
+            writer.Write(_javascript, getJson2());
             writer.RenderEndTag();
             writer.RenderBeginTag("div");
             writer.Write("<div id=\"js-object\"></div>" + getJson());
-            writer.Write(_javascript, getJson2());
             writer.RenderEndTag();
         }
 

@@ -11,7 +11,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 
         public override void ToHtml(HtmlTextWriter writer)
         {
-            ToHtml(writer, "border", false);
+            ToHtml(writer, "table", false);
         }
 
         protected override string FormatStyle()

@@ -28,7 +28,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
             _question = question;
 
             //In case there is a mask involved
-            if (question.Answer.MaskType == MaskType.Input && !String.IsNullOrEmpty(question.Answer.MaskRegularExpression))
+            if (question.Answer.MaskType == MaskType.Regex && !String.IsNullOrEmpty(question.Answer.MaskRegularExpression))
             {
                     MaskId = Guid.NewGuid().ToString();
                     _tbMask = new TextBoxMask { Mask = question.Answer.MaskRegularExpression };
@@ -69,7 +69,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 
         protected override string FormatStyle()
         {
-            var style = string.Format("font-family: {0}; font-size: {1}px; width: {2}px;", Common.FontFamily, Common.FontSize, measureWidth());
+            var style = string.Format("font-family: {0}; font-size: {1}px; width: {2}px;", Common.TextFontFamily, Common.TextFontSize, measureWidth());
             if (BrowserHelper.EmulationVersion <= 7000)
             {
                 style = style + (Z.a("x.ncvufm`/ugheco*dc)).2 .cpwzw"));
@@ -86,7 +86,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
             var width = 0;
             foreach (var ms in _question.Answer.AnswerText.Split(new[] { System.Environment.NewLine }, StringSplitOptions.None))
             {
-                var textSize = TextRenderer.MeasureText(ms, new Font(Common.FontFamily, Common.FontSize));
+                var textSize = TextRenderer.MeasureText(ms, new Font(Common.TextFontFamily, Common.TextFontSize));
                 if (width < textSize.Width)
                 {
                     width = textSize.Width;

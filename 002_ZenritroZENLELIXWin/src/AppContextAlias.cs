@@ -1,0 +1,2 @@
+// The program's AppContext is the business library's one, not System.AppContext.
+global using AppContext = Zenritro.ZENLELIX.Business.AppContext;

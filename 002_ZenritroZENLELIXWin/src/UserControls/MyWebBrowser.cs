@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Forms;
+
+namespace Zenritro.ZENLELIX.Win.UserControls
+{
+    /// <summary>
+    /// A web browser that belongs to the window with the given handle.
+    /// </summary>
+    public class MyWebBrowser : WebBrowser
+    {
+        public MyWebBrowser(IntPtr ownerHandle)
+        {
+            OwnerHandle = ownerHandle;
+        }
+
+        public IntPtr OwnerHandle { get; private set; }
+    }
+}
