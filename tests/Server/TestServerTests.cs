@@ -1,10 +1,8 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Web.Services.Protocols;
 using Xunit;
@@ -53,16 +51,6 @@ namespace Zenritro.ZENLELIX.Tests.Server
             {
                 Dispose();
                 throw new InvalidOperationException("The test server did not start.");
-            }
-
-            // Mono's System.Web puts its own configuration system in place when the first SOAP proxy is made; in the test
-            // runner's domain, which has no entry assembly, that one no longer finds the test assembly's settings.
-            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            if (configSystem != null)
-            {
-                object own = configSystem.GetValue(null);
-                new Zenritro.ZENLELIX.Business.TestWebService.TestService().Dispose();
-                configSystem.SetValue(null, own);
             }
         }
 

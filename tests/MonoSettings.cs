@@ -1,0 +1,34 @@
+using System;
+using System.Configuration;
+using System.Reflection;
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
+namespace Zenritro.ZENLELIX.Tests
+{
+    internal static class MonoSettings
+    {
+        /// <summary>
+        /// Mono's System.Web puts its own configuration system in place when the first SOAP proxy is made; in the test
+        /// runner's domain, which has no entry assembly, that one no longer finds the test assembly's settings. Before any
+        /// test runs, one proxy is made and the domain's own configuration system is put back.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepTheTestSettings()
+        {
+            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            if (configSystem != null)
+            {
+                object own = configSystem.GetValue(null);
+                new Zenritro.ZENLELIX.Business.TestWebService.TestService().Dispose();
+                configSystem.SetValue(null, own);
+            }
+        }
+    }
+}
