@@ -1405,6 +1405,7 @@ namespace Zenritro.ZENLELIX.Win
 						if (containerId.HasValue)
 						{
 							var path = _oldVersionNamingProvider.GetUniqueTestSetPath(new TestSetIdentifier() { TestCampaignContainerId = containerId.Value, TestKey = key });
+							FileSystemHelper.EnsureFileDirectory(path, true);
 
 							using (var stream = new FileStream(path, FileMode.CreateNew, FileAccess.Write, FileShare.Read))
 							{
@@ -2169,6 +2170,10 @@ namespace Zenritro.ZENLELIX.Win
 
 		private void AppSettingsForm_Shown(object sender, EventArgs e)
 		{
+			// closed by a cancelled login (Mono still raises Shown)
+			if (IsDisposed)
+				return;
+
 			var batchCheckDialog = new BatchCheckDialog(true);
 			batchCheckDialog.StartPosition = FormStartPosition.CenterParent;
 			batchCheckDialog.Worker = workerCheckMessages;

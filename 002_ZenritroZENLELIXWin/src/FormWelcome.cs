@@ -708,7 +708,7 @@ namespace Zenritro.ZENLELIX.Win
 
         void BatchInfoFetcherWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (_waitingDialog != null) _waitingDialog.Hide();
+            if (_waitingDialog != null) _waitingDialog.Close();
 
             if (e.Error != null)
                 LogManager.ErrorFormat(e.Error, "Couldn't get login nfo for [{0}]", TestKey);
@@ -818,11 +818,11 @@ namespace Zenritro.ZENLELIX.Win
 
         void BatchDownloaderWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
         {
-            _progressForm.Hide();
+            _progressForm.Close();
             bool failed = e.Error != null;
 
             if (e.Error != null)
-                LogManager.ErrorFormat(e.Error, "Couldn't get batch [{0}]", ((BatchInfo)e.UserState).TestCampaignContainerId);
+                LogManager.ErrorFormat(e.Error, "Couldn't get batch for [{0}]", TestKey);
             else
             {
                 BatchResult result = (BatchResult)e.Result;

@@ -44,27 +44,48 @@ namespace Zenritro.ZENLELIX.Tests.Win
             {
                 try
                 {
+                    // Mono's WindowsFormsSynchronizationContext posts every event (those of the BackgroundWorkers too) to one
+                    // control, made by the first UI thread of the process: while the form runs, it posts to a control of this thread.
+                    FieldInfo invokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+                    object previous = invokeControl == null ? null : invokeControl.GetValue(null);
+                    if (invokeControl != null)
+                    {
+                        var control = new Control();
+                        control.CreateControl();
+                        invokeControl.SetValue(null, control);
+                    }
                     using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
                     {
                         timer.Tick += driver.AnswerDialogs;
                         timer.Start();
                         driver.Form = new AppSettingsForm();
-                        driver.Form.Shown += (sender, e) => driver.Form.BeginInvoke(new Action(() =>
+                        driver.Form.Shown += (sender, e) =>
                         {
-                            try
+                            if (driver.Form.IsDisposed)
                             {
-                                steps(driver);
+                                return;
                             }
-                            catch (Exception ex)
+                            driver.Form.BeginInvoke(new Action(() =>
                             {
-                                error = ex;
-                            }
-                            if (!driver.Form.IsDisposed)
-                            {
-                                driver.Form.Close();
-                            }
-                        }));
+                                try
+                                {
+                                    steps(driver);
+                                }
+                                catch (Exception ex)
+                                {
+                                    error = ex;
+                                }
+                                if (!driver.Form.IsDisposed)
+                                {
+                                    driver.Form.Close();
+                                }
+                            }));
+                        };
                         Application.Run(driver.Form);
+                    }
+                    if (invokeControl != null)
+                    {
+                        invokeControl.SetValue(null, previous);
                     }
                 }
                 catch (Exception ex)
@@ -178,6 +199,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
         {
             var manager = TestSetManagerFactory.Factory().CreateTestSetManager();
             TestSet testSet = manager.LoadTestSetFromRepository(manager.FindTestSetsInRepository(testKey).Single(), studentKey);
+            testSet.StudentKey = studentKey;
             testSet.TestKey = savedKey ?? testKey;
             testSet.DateStarted = DateTime.Now.AddMinutes(-30);
             testSet.DateEnded = DateTime.Now;

@@ -203,7 +203,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)));
             Assert.Null(completed.Error);
             Assert.Equal(1, completed.Result);
-            Assert.Equal(new[] { TestSetDeliveryState.Sent, TestSetDeliveryState.OK }, Delivered().OrderBy(h => h.TestKey).Select(h => h.DeliveryState));
+            Assert.Equal(new[] { "Sent", "OK" }, Delivered().OrderBy(h => h.TestKey).Select(h => h.DeliveryState.ToString()));
             Assert.True(File.Exists(Path.Combine(_server.DataFolder, TestServiceStandIn.UploadsFolder, "AB12CD.xml")));
         }
 
@@ -245,7 +245,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             Assert.True(File.Exists(Path.Combine(AppContext.Current.DeliveryPath, "PC02", "1001", "TestSet_AB12CD.xml")));
 
             AdminDriver.Run(d => Assert.Equal(new[] { "PC01", "PC02" },
-                d.Find<DataGridView>("dataGridViewTestStations").Rows.Cast<DataGridViewRow>().Select(AdminDriver.Key)));
+                d.Find<DataGridView>("dataGridViewTestStations").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(AdminDriver.Key)));
         }
 
         [Fact]
@@ -264,6 +264,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 File.Copy(repositoryCopy, Path.Combine(station.Path, "Delivery", "1001", "TestSet_AB12CD_1.xml"));
             }
 
+            Directory.CreateDirectory(AppContext.Current.DeliveryPath);
             var collect = new ProxyClient(stations, "Repository", "Delivery");
             collect.CollectFiles();
             var again = new ProxyClient(stations, "Repository", "Delivery");

@@ -66,7 +66,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
         public void TestEndsByAbortAfterTheConfirmationClosingOtherwiseIsRefusedAndTheServerHearsOfTheEnd()
         {
             Test test = TestBuilder.Sample(_server.Url);
-            string confirm = string.Format(Resources.MSG_ConfirmTerminating, "teste");
+            string confirm = string.Format(Resources.MSG_ConfirmTerminating, Resources.UI_TestTest_Short_2Case);
 
             FormTestDriver driver = FormTestDriver.Run(test, d =>
             {

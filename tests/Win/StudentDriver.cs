@@ -40,8 +40,11 @@ namespace Zenritro.ZENLELIX.Tests.Win
         {
             var thread = new Thread(() =>
             {
-                Application.ThreadException += (sender, e) => _error = _error ?? e.Exception;
-                PostToThisThread();
+                ThreadExceptionEventHandler failed = (sender, e) => _error = _error ?? e.Exception;
+                Application.ThreadException += failed;
+                var control = new Control();
+                control.CreateControl();
+                Control previous = PostTo(control);
                 try
                 {
                     using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -55,6 +58,8 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 {
                     _error = _error ?? ex;
                 }
+                PostTo(previous);
+                Application.ThreadException -= failed;
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -104,15 +109,16 @@ namespace Zenritro.ZENLELIX.Tests.Win
 
         // Mono's WindowsFormsSynchronizationContext posts to one control, made on the first UI thread of the process, and each
         // test has a UI thread of its own: while the body runs, the background workers report back through a control of it.
-        private static void PostToThisThread()
+        private static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+
+        private static Control PostTo(Control control)
         {
-            FieldInfo invokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
-            if (invokeControl != null)
+            Control previous = InvokeControl == null ? null : (Control)InvokeControl.GetValue(null);
+            if (InvokeControl != null)
             {
-                var control = new Control();
-                control.CreateControl();
-                invokeControl.SetValue(null, control);
+                InvokeControl.SetValue(null, control);
             }
+            return previous;
         }
 
         public static T Find<T>(Control parent, string name) where T : Control

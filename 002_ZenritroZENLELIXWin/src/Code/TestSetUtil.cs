@@ -217,7 +217,7 @@ namespace Zenritro.ZENLELIX.Win.Code
                     result.DeliveryErrorState = reader.Value;
                     loadedState.DeliveryErrorState = true;
                     break;
-                case "PCName":
+                case "PcName":
                     result.PcName = reader.Value;
                     loadedState.PcName = true;
                     break;

@@ -8,11 +8,11 @@ namespace Zenritro.ZENLELIX.Win.UserControls
     /// </summary>
     public class MyWebBrowser : WebBrowser
     {
+        private readonly IntPtr ownerHandle;
+
         public MyWebBrowser(IntPtr ownerHandle)
         {
-            OwnerHandle = ownerHandle;
+            this.ownerHandle = ownerHandle;
         }
-
-        public IntPtr OwnerHandle { get; private set; }
     }
 }

@@ -73,11 +73,6 @@ namespace Zenritro.ZENLELIX.Win.UserControls
             set { volumeTrackBar.Value = value; }
         }
 
-        public bool Playing
-        {
-            get { return playing; }
-        }
-
         public void Play(string fileName)
         {
             playerControl.Play(new MediaInput(MediaInputType.Path, fileName));
