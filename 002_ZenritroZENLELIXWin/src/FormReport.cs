@@ -66,6 +66,8 @@ namespace Zenritro.ZENLELIX.Win
                 ShowReport();
                 return;
             }
+            // the test screen stopped the test's clock: it runs on until the test's time has passed
+            m_test.Elapsed.Start();
             panelTimer.Visible = true;
             m_timerEllapsed.Enabled = true;
         }

@@ -79,7 +79,7 @@ namespace DevExpress.XtraEditors
         Vertical
     }
 
-    /// <summary>A label; with LabelAutoSizeMode.Vertical its height follows its text.</summary>
+    /// <summary>A label; it takes its text's size, or with LabelAutoSizeMode.Vertical its height follows its text.</summary>
     public class LabelControl : Label
     {
         private LabelAutoSizeMode autoSizeMode;
@@ -87,6 +87,7 @@ namespace DevExpress.XtraEditors
         public LabelControl()
         {
             Appearance = new AppearanceObject(this);
+            AutoSize = true;
         }
 
         public AppearanceObject Appearance { get; private set; }
@@ -97,6 +98,7 @@ namespace DevExpress.XtraEditors
             set
             {
                 autoSizeMode = value;
+                AutoSize = value == LabelAutoSizeMode.Default;
                 FitHeight();
             }
         }
@@ -144,6 +146,7 @@ namespace DevExpress.XtraEditors
         public SimpleButton()
         {
             Appearance = new AppearanceObject(this);
+            AutoSize = true;
         }
 
         public AppearanceObject Appearance { get; private set; }

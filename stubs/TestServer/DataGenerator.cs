@@ -20,7 +20,8 @@ namespace Zenritro.ZENLELIX.TestServer
     {
         public const int Redizo = 600100200;
         public const string AdminPassword = "admin";
-        public const long CampaignId = 1001;
+        // The program's start-up clean-up removes campaign folders numbered up to 32660 but the tutorial's 13.
+        public const long CampaignId = 40001;
         public const long TutorialId = 13;
         public const string TutorialTestKey = "TUT001";
         public const string TutorialStudentKey = "TUTORIAL";

@@ -49,6 +49,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             return grid.Rows.Cast<DataGridViewRow>().Select(AdminDriver.Key).OrderBy(k => k, StringComparer.Ordinal).ToArray();
         }
 
+        private static readonly string Campaign = DataGenerator.CampaignId.ToString(CultureInfo.InvariantCulture);
         private static readonly string[] CampaignKeys = DataGenerator.Pupils.Select(p => p[0]).Concat(new[] { DataGenerator.TrialKey }).OrderBy(k => k, StringComparer.Ordinal).ToArray();
         private static readonly string[] AllKeys = CampaignKeys.Concat(new[] { DataGenerator.TutorialTestKey }).ToArray();
 
@@ -140,7 +141,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             var manager = TestSetManagerFactory.Factory().CreateTestSetManager();
             Assert.NotNull(manager.LoadTestSetFromRepository(manager.FindTestSetsInRepository("AB12CD").Single(), "K7M2P9"));
             Assert.Equal("Spring tests 2026", manager.GetTestCampaignContainerInfoFromRepository(DataGenerator.CampaignId).TestCampaignContainerName);
-            Assert.True(File.Exists(Path.Combine(AppContext.Current.RepositoryPath, "1001", Consts.Resource30FileName)));
+            Assert.True(File.Exists(Path.Combine(AppContext.Current.RepositoryPath, Campaign, Consts.Resource30FileName)));
         }
 
         [Fact]
@@ -228,7 +229,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
 
                 AdminDriver.Finish("AB12CD", "K7M2P9");
                 string finished = Delivered().Single().FileName;
-                string onStation = Path.Combine(folders[1], "Delivery", "1001", Path.GetFileName(finished));
+                string onStation = Path.Combine(folders[1], "Delivery", Campaign, Path.GetFileName(finished));
                 Directory.CreateDirectory(Path.GetDirectoryName(onStation));
                 File.Move(finished, onStation);
 
@@ -240,9 +241,9 @@ namespace Zenritro.ZENLELIX.Tests.Win
             foreach (string folder in folders)
             {
                 Assert.Equal(new[] { "Resources.30.xml", "TestCampaignInfo.xml" }.Concat(CampaignKeys.Select(k => "TestSet_" + k + ".xml")),
-                    Directory.GetFiles(Path.Combine(folder, "Repository", "1001")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+                    Directory.GetFiles(Path.Combine(folder, "Repository", Campaign)).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
             }
-            Assert.True(File.Exists(Path.Combine(AppContext.Current.DeliveryPath, "PC02", "1001", "TestSet_AB12CD.xml")));
+            Assert.True(File.Exists(Path.Combine(AppContext.Current.DeliveryPath, "PC02", Campaign, "TestSet_AB12CD.xml")));
 
             AdminDriver.Run(d => Assert.Equal(new[] { "PC01", "PC02" },
                 d.Find<DataGridView>("dataGridViewTestStations").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(AdminDriver.Key)));
@@ -254,14 +255,14 @@ namespace Zenritro.ZENLELIX.Tests.Win
             var stations = new List<TestStation> { new TestStation("PC01", Path.Combine(_temp, "PC01")), new TestStation("PC02", Path.Combine(_temp, "PC02")) };
             string testSet = Path.Combine(_temp, "TestSet_AB12CD.xml");
             File.WriteAllText(testSet, "<TestSet />");
-            new ProxyClient(new Dictionary<FileInfo, long> { { new FileInfo(testSet), 1001 } }, stations, "Repository", "Delivery").DistributeFiles();
+            new ProxyClient(new Dictionary<FileInfo, long> { { new FileInfo(testSet), DataGenerator.CampaignId } }, stations, "Repository", "Delivery").DistributeFiles();
             foreach (TestStation station in stations)
             {
-                string repositoryCopy = Path.Combine(station.Path, "Repository", "1001", "TestSet_AB12CD.xml");
+                string repositoryCopy = Path.Combine(station.Path, "Repository", Campaign, "TestSet_AB12CD.xml");
                 Assert.True(File.Exists(repositoryCopy), repositoryCopy);
-                Directory.CreateDirectory(Path.Combine(station.Path, "Delivery", "1001"));
-                File.Copy(repositoryCopy, Path.Combine(station.Path, "Delivery", "1001", "TestSet_AB12CD.xml"));
-                File.Copy(repositoryCopy, Path.Combine(station.Path, "Delivery", "1001", "TestSet_AB12CD_1.xml"));
+                Directory.CreateDirectory(Path.Combine(station.Path, "Delivery", Campaign));
+                File.Copy(repositoryCopy, Path.Combine(station.Path, "Delivery", Campaign, "TestSet_AB12CD.xml"));
+                File.Copy(repositoryCopy, Path.Combine(station.Path, "Delivery", Campaign, "TestSet_AB12CD_1.xml"));
             }
 
             Directory.CreateDirectory(AppContext.Current.DeliveryPath);
@@ -275,7 +276,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             foreach (TestStation station in stations)
             {
                 Assert.Equal(new[] { "TestSet_AB12CD.xml", "TestSet_AB12CD_1.xml" },
-                    Directory.GetFiles(Path.Combine(AppContext.Current.DeliveryPath, station.Id, "1001")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+                    Directory.GetFiles(Path.Combine(AppContext.Current.DeliveryPath, station.Id, Campaign)).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
             }
         }
 
@@ -319,7 +320,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
         [Fact]
         public void RefreshDeletesOldTestSetFilesAndExitSavesTheStations()
         {
-            string old = Path.Combine(AppContext.Current.RepositoryPath, "1001", "Old_ABCDE_1A_2B_3C_4.xml");
+            string old = Path.Combine(AppContext.Current.RepositoryPath, Campaign, "Old_ABCDE_1A_2B_3C_4.xml");
             AdminDriver driver = AdminDriver.Run(d =>
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(old));

@@ -84,7 +84,6 @@ namespace Zenritro.ZENLELIX.Tests.Win
         {
             Test test = ScoredTest(EvaluationType.OnlyCorrectAnswer);
             test.Duration = TimeSpan.FromSeconds(1.5);
-            test.Elapsed.Start();
             new CommandContext(false).CalculateResults(test.TestSet);
             bool waited = false, shown = false;
             string report = null;

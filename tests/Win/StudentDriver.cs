@@ -19,12 +19,11 @@ namespace Zenritro.ZENLELIX.Tests.Win
 {
     /// <summary>
     /// Runs a part of the student's side on its own STA thread as the program runs it. A timer of that thread hands each
-    /// window of the thread that opens, once, to the script given for its type (<see cref="On{T}"/>); a message box takes
-    /// the next of <see cref="Answers"/> (Yes when none is left) and its text goes to <see cref="Messages"/>.
+    /// window of the thread that opens, once, to the script given for its type (<see cref="On{T}"/>); a message box is
+    /// answered Yes and its text goes to <see cref="Messages"/>.
     /// </summary>
     internal sealed class StudentDriver
     {
-        public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         public readonly List<string> Messages = new List<string>();
         public readonly List<Form> Shown = new List<Form>();
         private readonly Dictionary<Type, Action<Form>> _scripts = new Dictionary<Type, Action<Form>>();
@@ -87,7 +86,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 if (text != null)
                 {
                     Messages.Add((string)text.GetValue(form));
-                    form.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Yes;
+                    form.DialogResult = DialogResult.Yes;
                 }
                 else if (_scripts.ContainsKey(form.GetType()))
                 {

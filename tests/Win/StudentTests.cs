@@ -36,15 +36,21 @@ namespace Zenritro.ZENLELIX.Tests.Win
             return DataGenerator.Pupils[index][field];
         }
 
+        private static string Campaign()
+        {
+            return Path.Combine(AppContext.Current.RepositoryPath, DataGenerator.CampaignId.ToString(CultureInfo.InvariantCulture));
+        }
+
         [Fact]
         public void TypedTestKeyIsFoundInTheRepositoryAndTheCampaignIsChosen()
         {
             StudentDriver.Import(_server, DataGenerator.CampaignId);
             var manager = TestSetManagerFactory.Factory().CreateTestSetManager();
-            string autumn = Path.Combine(AppContext.Current.RepositoryPath, "1002");
+            long autumnId = DataGenerator.CampaignId + 1;
+            string autumn = Path.Combine(AppContext.Current.RepositoryPath, autumnId.ToString(CultureInfo.InvariantCulture));
             Directory.CreateDirectory(autumn);
-            File.Copy(Path.Combine(AppContext.Current.RepositoryPath, "1001", "TestSet_" + Pupil(0, 0) + ".xml"), Path.Combine(autumn, "TestSet_" + Pupil(0, 0) + ".xml"));
-            manager.CreateOrUpdateTestCampaignContainerInfoInRepository(new TestCampaignContainerInfo { TestCampaignContainerId = 1002, TestCampaignContainerName = "Autumn tests" });
+            File.Copy(Path.Combine(Campaign(), "TestSet_" + Pupil(0, 0) + ".xml"), Path.Combine(autumn, "TestSet_" + Pupil(0, 0) + ".xml"));
+            manager.CreateOrUpdateTestCampaignContainerInfoInRepository(new TestCampaignContainerInfo { TestCampaignContainerId = autumnId, TestCampaignContainerName = "Autumn tests" });
             string[] offered = null;
             string student = null;
 
@@ -109,7 +115,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
 
             CommandContext context = StudentDriver.OpenWelcome(driver);
 
-            Assert.True(File.Exists(Path.Combine(AppContext.Current.RepositoryPath, "1001", "TestSet_" + Pupil(2, 0) + ".xml")));
+            Assert.True(File.Exists(Path.Combine(Campaign(), "TestSet_" + Pupil(2, 0) + ".xml")));
             Assert.Equal(Pupil(2, 0), AppContext.Current.CurrentTestSet.TestKey);
             Assert.IsType<RunTestSetCommand>(Assert.Single(context.TestSetCommands));
         }
