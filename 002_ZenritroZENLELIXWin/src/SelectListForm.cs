@@ -15,7 +15,7 @@ namespace Zenritro.ZENLELIX.Win
         public SelectListForm(string title)
         {
             Button ok = new Button { Text = Resources.MSG_OK, DialogResult = DialogResult.OK, Dock = DockStyle.Right, Width = 120 };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right, Width = 120 };
+            Button cancel = new Button { Text = Resources.MSG_Cancel, DialogResult = DialogResult.Cancel, Dock = DockStyle.Right, Width = 120 };
             Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 40, Padding = new Padding(6) };
             buttons.Controls.Add(ok);
             buttons.Controls.Add(cancel);

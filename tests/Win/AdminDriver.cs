@@ -213,13 +213,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
         /// </summary>
         public static void Clean()
         {
-            foreach (string folder in new[] { AppContext.Current.RepositoryPath, AppContext.Current.DeliveryPath })
-            {
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
+            StudentDriver.ClearFolders();
             File.Delete(AppContext.Current.TestStationsPath);
             AppContext.LogoutUser();
         }
