@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace System.Runtime.CompilerServices
 {
@@ -17,7 +18,9 @@ namespace Zenritro.ZENLELIX.Tests
         /// <summary>
         /// Mono's System.Web puts its own configuration system in place when the first SOAP proxy is made; in the test
         /// runner's domain, which has no entry assembly, that one no longer finds the test assembly's settings. Before any
-        /// test runs, one proxy is made and the domain's own configuration system is put back.
+        /// test runs, one proxy is made and the domain's own configuration system is put back. HttpRuntime's type is
+        /// initialized first: it takes the web configuration's lock that the proxy holds while waiting for it, so a test
+        /// that writes HTML on another thread meanwhile would otherwise deadlock with this one.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void KeepTheTestSettings()
@@ -26,6 +29,7 @@ namespace Zenritro.ZENLELIX.Tests
             if (configSystem != null)
             {
                 object own = configSystem.GetValue(null);
+                RuntimeHelpers.RunClassConstructor(typeof(System.Web.HttpRuntime).TypeHandle);
                 new Zenritro.ZENLELIX.Business.TestWebService.TestService().Dispose();
                 configSystem.SetValue(null, own);
             }

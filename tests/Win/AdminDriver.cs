@@ -93,6 +93,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                     error = error ?? ex;
                 }
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             if (!thread.Join(TimeSpan.FromSeconds(180)))

@@ -85,6 +85,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 }
                 Application.ThreadException -= failed;
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             if (!thread.Join(TimeSpan.FromSeconds(120)))

@@ -60,6 +60,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 PostTo(previous);
                 Application.ThreadException -= failed;
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             if (!thread.Join(TimeSpan.FromSeconds(180)))
