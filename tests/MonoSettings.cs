@@ -3,6 +3,10 @@ using System.Configuration;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+// Mono's WinForms and System.Web set up their shared state on first use, which is not safe from two threads at once:
+// the tests run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method, Inherited = false)]
