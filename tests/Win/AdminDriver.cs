@@ -44,16 +44,10 @@ namespace Zenritro.ZENLELIX.Tests.Win
             {
                 try
                 {
-                    // Mono's WindowsFormsSynchronizationContext posts every event (those of the BackgroundWorkers too) to one
-                    // control, made by the first UI thread of the process: while the form runs, it posts to a control of this thread.
-                    FieldInfo invokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
-                    object previous = invokeControl == null ? null : invokeControl.GetValue(null);
-                    if (invokeControl != null)
-                    {
-                        var control = new Control();
-                        control.CreateControl();
-                        invokeControl.SetValue(null, control);
-                    }
+                    // while the form runs, its BackgroundWorkers report back through a control of this thread
+                    var control = new Control();
+                    control.CreateControl();
+                    Control previous = StudentDriver.PostTo(control);
                     using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
                     {
                         timer.Tick += driver.AnswerDialogs;
@@ -83,10 +77,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                         };
                         Application.Run(driver.Form);
                     }
-                    if (invokeControl != null)
-                    {
-                        invokeControl.SetValue(null, previous);
-                    }
+                    StudentDriver.PostTo(previous);
                 }
                 catch (Exception ex)
                 {

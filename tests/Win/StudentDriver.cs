@@ -111,7 +111,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
         // test has a UI thread of its own: while the body runs, the background workers report back through a control of it.
         private static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
 
-        private static Control PostTo(Control control)
+        internal static Control PostTo(Control control)
         {
             Control previous = InvokeControl == null ? null : (Control)InvokeControl.GetValue(null);
             if (InvokeControl != null)
