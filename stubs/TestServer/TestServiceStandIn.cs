@@ -106,21 +106,14 @@ namespace Zenritro.ZENLELIX.TestServer
                 throw new UnauthorizedAccessException("Access denied.");
             }
             string file = FindTestSetBatch(testKey);
-            if (file == null || Batch.GetBatchHeader(file).Redizo.ToString(CultureInfo.InvariantCulture) != userName)
+            if (file == null || !IsSchoolBatch(file, userName))
             {
                 return null;
             }
             using (XmlReader reader = XmlReader.Create(file))
             {
-                while (reader.ReadToFollowing(TestSet.ClassName))
-                {
-                    if (reader.GetAttribute("TestKey") == testKey)
-                    {
-                        return Zip(testKey + ".xml", reader.ReadOuterXml());
-                    }
-                }
+                return ReadToTestSet(reader, testKey) ? Zip(testKey + ".xml", reader.ReadOuterXml()) : null;
             }
-            return null;
         }
 
         public void OpenTest(string testKey, string studentKey, long testId)
@@ -165,7 +158,7 @@ namespace Zenritro.ZENLELIX.TestServer
         public void UploadTestSetByAdmin(string login, string password, string testKey, string testSet)
         {
             string file = FindTestSetBatch(testKey);
-            if (!LoginUser(login, password) || file == null || Batch.GetBatchHeader(file).Redizo.ToString(CultureInfo.InvariantCulture) != login)
+            if (!LoginUser(login, password) || file == null || !IsSchoolBatch(file, login))
             {
                 throw new UnauthorizedAccessException("Access denied.");
             }
@@ -223,12 +216,14 @@ namespace Zenritro.ZENLELIX.TestServer
             {
                 throw new UnauthorizedAccessException("Access denied.");
             }
-            return BatchFiles().FirstOrDefault(f =>
-            {
-                Batch.BatchXmlHeader header = Batch.GetBatchHeader(f);
-                return header.Redizo.ToString(CultureInfo.InvariantCulture) == userName
-                    && (!testCampaignContainerId.HasValue || header.TestCampaignContainerId == testCampaignContainerId.Value);
-            });
+            return BatchFiles().FirstOrDefault(f => IsSchoolBatch(f, userName)
+                && (!testCampaignContainerId.HasValue || Batch.GetBatchHeader(f).TestCampaignContainerId == testCampaignContainerId.Value));
+        }
+
+        // Whether the batch belongs to the school of the login (its Redizo).
+        private static bool IsSchoolBatch(string file, string login)
+        {
+            return Batch.GetBatchHeader(file).Redizo.ToString(CultureInfo.InvariantCulture) == login;
         }
 
         // The batch that holds the test set of the given test key, or null.
@@ -238,16 +233,26 @@ namespace Zenritro.ZENLELIX.TestServer
             {
                 using (XmlReader reader = XmlReader.Create(file))
                 {
-                    while (reader.ReadToFollowing(TestSet.ClassName))
+                    if (ReadToTestSet(reader, testKey))
                     {
-                        if (reader.GetAttribute("TestKey") == testKey)
-                        {
-                            return file;
-                        }
+                        return file;
                     }
                 }
             }
             return null;
+        }
+
+        // Moves the reader to the test set of the given test key; false when the batch has none.
+        private static bool ReadToTestSet(XmlReader reader, string testKey)
+        {
+            while (reader.ReadToFollowing(TestSet.ClassName))
+            {
+                if (reader.GetAttribute("TestKey") == testKey)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private BatchInfo ToBatchInfo(Batch.BatchXmlHeader header)
