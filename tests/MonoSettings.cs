@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 // Mono's WinForms and System.Web set up their shared state on first use, which is not safe from two threads at once:
 // the tests run one after another.
@@ -22,9 +21,7 @@ namespace Zenritro.ZENLELIX.Tests
         /// <summary>
         /// Mono's System.Web puts its own configuration system in place when the first SOAP proxy is made; in the test
         /// runner's domain, which has no entry assembly, that one no longer finds the test assembly's settings. Before any
-        /// test runs, one proxy is made and the domain's own configuration system is put back. HttpRuntime's type is
-        /// initialized first: it takes the web configuration's lock that the proxy holds while waiting for it, so a test
-        /// that writes HTML on another thread meanwhile would otherwise deadlock with this one.
+        /// test runs, one proxy is made and the domain's own configuration system is put back.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void KeepTheTestSettings()
@@ -33,7 +30,6 @@ namespace Zenritro.ZENLELIX.Tests
             if (configSystem != null)
             {
                 object own = configSystem.GetValue(null);
-                RuntimeHelpers.RunClassConstructor(typeof(System.Web.HttpRuntime).TypeHandle);
                 new Zenritro.ZENLELIX.Business.TestWebService.TestService().Dispose();
                 configSystem.SetValue(null, own);
             }
