@@ -133,12 +133,18 @@ namespace Zenritro.ZENLELIX.Tests.Win
         }
 
         [Theory]
-        [InlineData(false, 1)]
-        [InlineData(true, 2)]
-        public void RunEndsOrReturnsToTheWelcomeScreenAfterTheResults(bool continueFromStart, int welcomeScreens)
+        [InlineData(false, 1, false)]
+        [InlineData(true, 2, false)]
+        [InlineData(false, 1, true)]
+        public void RunEndsOrReturnsToTheWelcomeScreenAfterTheResults(bool continueFromStart, int welcomeScreens, bool desktopGadget)
         {
             StudentDriver.Import(_server, DataGenerator.CampaignId);
-            StudentDriver.AddTestSet(_server, "RUN001", -5, 5, testSet => testSet.MainTest.ContinueFromStart = continueFromStart);
+            StudentDriver.AddTestSet(_server, "RUN001", -5, 5, testSet =>
+            {
+                testSet.MainTest.ContinueFromStart = continueFromStart;
+                if (desktopGadget)
+                    testSet.MainTest.Gadgets.Add(new Gadget { Name = "Calculator", Type = GadgetType.Windows });
+            });
             int opened = 0;
             var driver = new StudentDriver()
                 .On<FormWelcome>(form =>

@@ -37,8 +37,10 @@ namespace Zenritro.ZENLELIX.Win.Code
             MainForm.Shown += RunCommands;
         }
 
+        // runs once: Mono raises Shown again when a windowed run shows the main form again
         private void RunCommands(object sender, EventArgs e)
         {
+            MainForm.Shown -= RunCommands;
             while (TestSetCommands.Count > 0)
             {
                 TestSetCommands.Dequeue().Execute(this);
