@@ -106,7 +106,7 @@ namespace Zenritro.ZENLELIX.TestServer
                 throw new UnauthorizedAccessException("Access denied.");
             }
             string file = FindTestSetBatch(testKey);
-            if (file == null || !IsSchoolBatch(file, userName))
+            if (file == null || !IsSchoolBatch(Batch.GetBatchHeader(file), userName))
             {
                 return null;
             }
@@ -158,7 +158,7 @@ namespace Zenritro.ZENLELIX.TestServer
         public void UploadTestSetByAdmin(string login, string password, string testKey, string testSet)
         {
             string file = FindTestSetBatch(testKey);
-            if (!LoginUser(login, password) || file == null || !IsSchoolBatch(file, login))
+            if (!LoginUser(login, password) || file == null || !IsSchoolBatch(Batch.GetBatchHeader(file), login))
             {
                 throw new UnauthorizedAccessException("Access denied.");
             }
@@ -216,14 +216,17 @@ namespace Zenritro.ZENLELIX.TestServer
             {
                 throw new UnauthorizedAccessException("Access denied.");
             }
-            return BatchFiles().FirstOrDefault(f => IsSchoolBatch(f, userName)
-                && (!testCampaignContainerId.HasValue || Batch.GetBatchHeader(f).TestCampaignContainerId == testCampaignContainerId.Value));
+            return BatchFiles().FirstOrDefault(f =>
+            {
+                Batch.BatchXmlHeader header = Batch.GetBatchHeader(f);
+                return IsSchoolBatch(header, userName) && (!testCampaignContainerId.HasValue || header.TestCampaignContainerId == testCampaignContainerId.Value);
+            });
         }
 
         // Whether the batch belongs to the school of the login (its Redizo).
-        private static bool IsSchoolBatch(string file, string login)
+        private static bool IsSchoolBatch(Batch.BatchXmlHeader header, string login)
         {
-            return Batch.GetBatchHeader(file).Redizo.ToString(CultureInfo.InvariantCulture) == login;
+            return header.Redizo.ToString(CultureInfo.InvariantCulture) == login;
         }
 
         // The batch that holds the test set of the given test key, or null.
