@@ -448,7 +448,16 @@ sealed class Decompressor
         }
         internal void ReadBytes(byte[] target, int offset, int count)
         {
-            int read = stream.Read(target, offset, count);
+            int read = 0;
+            while (read < count)
+            {
+                int got = stream.Read(target, offset + read, count - read);
+                if (got <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += got;
+            }
             // Position is kept in bits, so the count of bytes read is multiplied by 8.
             Position += read << 3;
         }
@@ -479,11 +488,11 @@ sealed class Decompressor
         internal void Write(byte[] source, int offset, int count)
         {
             Total += count;
-            // If the input is at least Size bytes, only the first Size bytes are stored and
+            // If the input is at least Size bytes, only the last Size bytes are stored and
             // position restarts at 0.
             if (count >= Size)
             {
-                Array.Copy(source, offset, data, 0, Size);
+                Array.Copy(source, offset + count - Size, data, 0, Size);
                 position = 0;
                 return;
             }
