@@ -52,6 +52,11 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                         // Clearing the queue ensures that no save or reopen command runs after a
                         // cancel.
                         context.TestSetCommands.Clear();
+                        foreach (var gadget in test.Gadgets)
+                        {
+                            if (gadget.Type == GadgetType.BinaryProcess)
+                                Program.bcu.DisallowGadget(gadget);
+                        }
                         return;
                     }
                 }
@@ -79,6 +84,11 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                     if (formResult != DialogResult.OK)
                     {
                         context.TestSetCommands.Clear();
+                        foreach (var gadget in test.Gadgets)
+                        {
+                            if (gadget.Type == GadgetType.BinaryProcess)
+                                Program.bcu.DisallowGadget(gadget);
+                        }
                         return;
                     }
                 
