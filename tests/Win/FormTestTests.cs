@@ -298,8 +298,10 @@ namespace Zenritro.ZENLELIX.Tests.Win
             Assert.Throws<ArgumentException>(() => System.Diagnostics.Process.GetProcessById(pid));
         }
 
-        [Fact]
-        public void TestInfoComesFirstAndBinaryGadgetsRunOnlyWhileTheTestRuns()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TestInfoComesFirstAndBinaryGadgetsRunOnlyWhileTheTestRuns(bool closeInfo)
         {
             string marker = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Test test = TestBuilder.Sample();
@@ -311,6 +313,13 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 .On<FormTestInfo>(form =>
                 {
                     info = string.Join("|", new[] { "lblTestType", "lblDuration", "lblGadgets" }.Select(name => StudentDriver.Find<Label>(form, name).Text));
+                    if (closeInfo)
+                    {
+                        // the gadget runs from before the dialog; closing the dialog ends the run
+                        Assert.True(StudentDriver.Wait(() => File.Exists(marker) && File.ReadAllText(marker).EndsWith("\n"), 10));
+                        form.Close();
+                        return;
+                    }
                     StudentDriver.Find<Button>(form, "btnOK").PerformClick();
                 })
                 .On<FormTest>(form =>
@@ -327,7 +336,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             });
 
             Assert.Equal("Certificação|30 minutos|" + string.Format(Resources.MSG_TestContains1, "Reader"), info);
-            Assert.True(runningDuringTest);
+            Assert.Equal(!closeInfo, runningDuringTest);
             Assert.Throws<ArgumentException>(() => System.Diagnostics.Process.GetProcessById(int.Parse(File.ReadAllText(marker).Trim())));
         }
 
