@@ -36,7 +36,7 @@ namespace Zenritro.ZENLELIX.Win
 
         public static EnvironmentValidator environmentValidator = null;
 
-        internal static readonly GadgetProcessControl bcu = new GadgetProcessControl();
+        internal static readonly GadgetProcessControl gadgetProcessControl = new GadgetProcessControl();
 
         public static List<IDisposable> ResourceDispose = new List<IDisposable>();      
         #endregion Members

@@ -45,9 +45,9 @@ namespace Zenritro.ZENLELIX.Win.Controls
                 return;
             }
 
-            using (LinearGradientBrush bruh = new LinearGradientBrush(this.ClientRectangle, this.BackColor, this.GradientColor, this.Rotation))
+            using (LinearGradientBrush brush = new LinearGradientBrush(this.ClientRectangle, this.BackColor, this.GradientColor, this.Rotation))
             {
-                e.Graphics.FillRectangle(bruh, this.ClientRectangle);
+                e.Graphics.FillRectangle(brush, this.ClientRectangle);
             }
 
             base.OnPaint(e);

@@ -42,7 +42,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                     // Binary-process gadgets are allowed before this test's dialogs open and
                     // disallowed after its test form closes.
                     if (gadget.Type == GadgetType.BinaryProcess)
-                        Program.bcu.AllowGadget(gadget);
+                        Program.gadgetProcessControl.AllowGadget(gadget);
                 }
 
                 using (FormTestInfo form = new FormTestInfo(test, aTestHasDesktopGadget))
@@ -55,7 +55,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                         foreach (var gadget in test.Gadgets)
                         {
                             if (gadget.Type == GadgetType.BinaryProcess)
-                                Program.bcu.DisallowGadget(gadget);
+                                Program.gadgetProcessControl.DisallowGadget(gadget);
                         }
                         return;
                     }
@@ -87,7 +87,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                         foreach (var gadget in test.Gadgets)
                         {
                             if (gadget.Type == GadgetType.BinaryProcess)
-                                Program.bcu.DisallowGadget(gadget);
+                                Program.gadgetProcessControl.DisallowGadget(gadget);
                         }
                         return;
                     }
@@ -101,7 +101,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                 foreach (var gadget in test.Gadgets)
                 {
                     if (gadget.Type == GadgetType.BinaryProcess)
-                        Program.bcu.DisallowGadget(gadget);
+                        Program.gadgetProcessControl.DisallowGadget(gadget);
                 }
                 
             }
