@@ -1,305 +1,239 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Diagnostics;
+using System.Xml;
 
 namespace Zenritro.ZENLELIX.Business.Model
 {
-    /// <summary>
-    /// Test definition template
-    /// </summary>
-    public class TestTemplate
+    public class Test
     {
-        #region [ Properties ]
-
         /// <summary>
-        /// Template Id
+        ///     DB level Identificator of Test
         /// </summary>
         public long Id { get; set; }
 
         /// <summary>
-        /// Name
+        ///     TestTemplate from which Test is created
         /// </summary>
-        public string Name { get; set; }
+        public TestTemplate TestTemplate { get; set; }
 
         /// <summary>
-        /// Category
+        ///     Duration of the test
         /// </summary>
-        public QuestionCategory Category { get; set; }
-
+        public TimeSpan Duration { get; set; }
 
         /// <summary>
-        /// Test Type
+        ///     Interval before test end when Test warns the user
         /// </summary>
-        public TestType Type { get; set; }
+        public TimeSpan WarningInterval { get; set; }
 
-        #endregion
-    }
-
-    /// <summary>
-    /// Information about the computer on which the test is being completed.
-    /// </summary>
-    public class ComputerInfo
-    {
-        #region [ Comparer ]
         /// <summary>
-        /// Network interface comparer by interface name.
+        ///     TestSet this Test belongs to
         /// </summary>
-        internal class NetworkInterfaceComparer : IComparer<System.Net.NetworkInformation.NetworkInterface>
+        public TestSet TestSet { get; set; }
+
+        /// <summary>
+        ///     Stopwatch used during test process
+        /// </summary>
+        public Stopwatch Elapsed { get; private set; }
+
+        /// <summary>
+        ///     Date created
+        /// </summary>
+        public DateTime DateCreated { get; set; }
+
+        /// <summary>
+        ///     Date was sent to examinee
+        /// </summary>
+        public DateTime DateSent { get; set; }
+
+        /// <summary>
+        ///     Date was opened by examinee
+        /// </summary>
+        public DateTime DateOpened { get; set; }
+
+        /// <summary>
+        ///     Test was started by examinee
+        /// </summary>
+        public DateTime DateStarted { get; set; }
+
+        /// <summary>
+        ///     Test was finished by examinee
+        /// </summary>
+        public DateTime DateEnded { get; set; }
+
+        /// <summary>
+        ///     Test was handed by examinee
+        /// </summary>
+        public DateTime DateHanded { get; set; }
+
+        /// <summary>
+        ///     URL of the web service result file 1 of 2 was uploaded to
+        /// </summary>
+        public string ServiceUrl1 { get; set; }
+
+        /// <summary>
+        ///     URL of the web service result file 2 of 2 was uploaded to
+        /// </summary>
+        public string ServiceUrl2 { get; set; }
+
+        /// <summary>
+        ///     Number of Test in TestSet sequence
+        /// </summary>
+        public int Number { get; set; }
+
+        /// <summary>
+        ///     Questions given to examinee
+        /// </summary>
+        public List<TestQuestion> TestQuestions { get; set; }
+
+        public int TestQuestionsAnswered
         {
-            /// <summary>
-            /// Compares interfaces by name.
-            /// </summary>
-            /// <param name="x">First compared inreface.</param>
-            /// <param name="y">Second compared interface.</param>
-            /// <returns>-1>, 0 or 1.</returns>
-            public int Compare(
-                System.Net.NetworkInformation.NetworkInterface x,
-                System.Net.NetworkInformation.NetworkInterface y)
+            get
             {
-                return string.Compare(x.Name, y.Name);
-            }
-        }
-        #endregion [ Comparer ]
-
-        #region [ Properties ]
-        #region [ Operating System ]
-        /// <summary>
-        /// Logical name of the computer.
-        /// </summary>
-        public string ComputerName { get; internal set; }
-
-        /// <summary>
-        /// Computer network domain name.
-        /// </summary>
-        public string DomainName { get; internal set; }
-
-        /// <summary>
-        /// Name of the user logged in the system while training/testing in progress.
-        /// </summary>
-        public string UserName { get; internal set; }
-
-        /// <summary>
-        /// Version of .NET that currently executes the Test application.
-        /// </summary>
-        public Version NetVersion { get; internal set; }
-
-        /// <summary>
-        /// Operating system platform identifier.
-        /// </summary>
-        public PlatformID OSPlatform { get; internal set; }
-
-        /// <summary>
-        /// Operating system version.
-        /// </summary>
-        public Version OSVersion { get; internal set; }
-
-        /// <summary>
-        /// Operating system service pack.
-        /// </summary>
-        public string OSServicePack { get; internal set; }
-
-        /// <summary>
-        /// Size of a pointer in the running process.
-        /// </summary>
-        /// <remarks>
-        /// Returns 4 for a 32-bit process or 8 for a 64-bit process.
-        /// Note: Does not indicate OS bitness.
-        /// </remarks>
-        public int OSImageBites { get; internal set; }
-
-        /// <summary>
-        /// Operating system full name.
-        /// </summary>
-        public string OSFullName { get; internal set; }
-
-        /// <summary>
-        /// Number of logical processors.
-        /// </summary>
-        public int ProcessorCount { get; internal set; }
-
-        /// <summary>
-        /// Amount of the installed phyisical memory in bites.
-        /// </summary>
-        public ulong TotalPhysicalMemory { get; internal set; }
-
-        /// <summary>
-        /// Serial number of the disk holding application.
-        /// </summary>
-        /// <remarks>
-        /// The homogenity of this information is expected.
-        /// </remarks>
-        public string AppHddSerialNumber { get; internal set; }
-
-        /// <summary>
-        /// Serial number of the disk holding operating system.
-        /// </summary>
-        public string SysHddSerialNumber { get; internal set; }
-
-        /// <summary>
-        /// MAC address of the computer first active network interface.
-        /// </summary>
-        public string MAC1 { get; internal set; }
-
-        /// <summary>
-        /// MAC address of the computer second active network interface.
-        /// </summary>
-        public string MAC2 { get; internal set; }
-        #endregion [ Operating System ]
-
-        #region [ Initialize ]
-        /// <summary>
-        /// Retrieves information from operating system
-        /// </summary>
-        internal virtual void Initialize()
-        {
-            #region [ .Net information ]
-            // .Net Environment information
-
-            try
-            {
-                this.ComputerName = System.Environment.MachineName;
-                this.DomainName = System.Environment.UserDomainName;
-                this.UserName = System.Environment.UserName;
-                this.NetVersion = System.Environment.Version;
-                this.OSPlatform = System.Environment.OSVersion.Platform;
-                this.OSVersion = System.Environment.OSVersion.Version;
-                this.OSServicePack = System.Environment.OSVersion.ServicePack;
-                this.OSImageBites = IntPtr.Size;
-                this.ProcessorCount = System.Environment.ProcessorCount;
-            }
-            catch (Exception ex)
-            {
-                LogManager.Error(NameResolver.ReturnString("Zenritro.ZENLELIX.Business.Model.ComputerInfo.Initialize().LogMsg1"), ex);
-            }
-            #endregion [ .Net information ]
-
-            #region [ HDD information ]
-            try
-            {
-                this.AppHddSerialNumber = GetDiskSerial(System.Reflection.Assembly.GetEntryAssembly().Location);
-                this.SysHddSerialNumber = GetDiskSerial(System.Environment.SystemDirectory);
-            }
-            catch (Exception ex)
-            {
-                LogManager.Error(NameResolver.ReturnString("Zenritro.ZENLELIX.Business.Model.ComputerInfo.Initialize().LogMsg2"), ex);
-            }
-            #endregion [ HDD information ]
-
-            #region [ VB COM ]
-            // VB COM  runtime library information
-            try
-            {
-                var vbComputerInfo = new Microsoft.VisualBasic.Devices.ComputerInfo();
-
-                this.OSFullName = vbComputerInfo.OSFullName;
-                this.TotalPhysicalMemory = vbComputerInfo.TotalPhysicalMemory;
-            }
-            catch (Exception ex)
-            {
-                LogManager.Error(NameResolver.ReturnString("Zenritro.ZENLELIX.Business.Model.ComputerInfo.Initialize().LogMsg3"), ex);
-            }
-            #endregion [ VB COM ]
-
-            #region [ MAC Address ]
-            try
-            {
-                InitializeMACAddress();
-            }
-            catch (Exception ex)
-            {
-                LogManager.Error(NameResolver.ReturnString("Zenritro.ZENLELIX.Business.Model.ComputerInfo.Initialize().LogMsg4"), ex);
-            }
-            #endregion [ MAC Address ]
-        }
-
-        /// <summary>
-        /// Retrives disk's so called serial number by path to any file on the disk.
-        /// </summary>
-        /// <param name="path">Path to a file.</param>
-        /// <returns>Disk's serial number.</returns>
-        /// <exception cref="ArgumentException">Invalid path information (directory).</exception>
-        private static string GetDiskSerial(string path)
-        {
-            var deviceId = System.IO.Path.GetPathRoot(path)
-                .Replace(new string(System.IO.Path.DirectorySeparatorChar, 1), "")
-                .Replace(new string(System.IO.Path.AltDirectorySeparatorChar, 1), "");
-
-            var management = new System.Management.ManagementObject(string.Format(NameResolver.ReturnString("Zenritro.ZENLELIX.Business.Model.ComputerInfo.GetDiskSerial().ResString1"), deviceId));
-
-            var serial = management.Properties["VolumeSerialNumber"].Value.ToString();
-
-            return serial;
-        }
-
-        /// <summary>
-        /// Retrieves MAC adresses of first two active (non virtual) network interfaces in the computer.
-        /// </summary>
-        private void InitializeMACAddress()
-        {
-            var interfaces = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
-
-            var validInterfaces = new List<System.Net.NetworkInformation.NetworkInterface>();
-            var networkInterfaceComparer = new ComputerInfo.NetworkInterfaceComparer();
-
-            // Select only non-virtual interfaces from a list of all interfaces
-            foreach (var interfaceItem in interfaces)
-            {
-                if (interfaceItem.Name.IndexOf(NameResolver.ReturnString("Zenritro.ZENLELIX.Business.Model.ComputerInfo.InitializeMACAddress().ResString1"),
-                    StringComparison.InvariantCultureIgnoreCase) >= 0)
-                    continue;
-
-                validInterfaces.Add(interfaceItem);
-            }
-
-            // Sort the interfaces by name
-            validInterfaces.Sort(networkInterfaceComparer);
-
-            // Gather two interface MAC addresses according to the priority and preferences
-            foreach (var interfaceItem in validInterfaces)
-            {
-                // Priority given to Ethernet
-                if (interfaceItem.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Ethernet)
+                var count = 0;
+                foreach (var tq in TestQuestions)
                 {
-                    if (this.TrySelectMacAddress(interfaceItem.GetPhysicalAddress().ToString()))
-                        return;
+                    if (tq.Answered)
+                    {
+                        count++;
+                    }
                 }
-            }
-
-            foreach (var interfaceItem in validInterfaces)
-            {
-                // Non-virtual, non-ethernet interfaces
-                if (interfaceItem.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Ethernet &&
-                    interfaceItem.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback &&
-                    interfaceItem.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Tunnel &&
-                    interfaceItem.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Unknown)
-                {
-                    if (this.TrySelectMacAddress(interfaceItem.GetPhysicalAddress().ToString()))
-                        return;
-                }
+                return count;
             }
         }
 
         /// <summary>
-        /// Assign MAC address to the prioritized free field.
+        /// Time spent in Test
         /// </summary>
-        /// <param name="macAddress">MAC address of an active network interface in the system.</param>
-        /// <returns>True if both fields contain MAC addresses, false otherwise.</returns>
-        private bool TrySelectMacAddress(string macAddress)
-        {
-            if (string.IsNullOrEmpty(macAddress)) return false;
+        public TimeSpan Spent { get; set; }
 
-            if (string.IsNullOrEmpty(this.MAC1))
+        /// <summary>
+        ///     Initializes a new instance of the Zenritro.ZENLELIX.Business.Model.Test class
+        /// </summary>
+        public Test()
+        {
+            TestQuestions = new List<TestQuestion>();
+            Elapsed = new Stopwatch();
+        }
+
+        /// <summary>
+        /// Serializes Test
+        /// </summary>
+        /// <param name="doc">Temporary xml document to create element</param>
+        internal XmlElement Serialize(XmlDocument doc)
+        {
+            var test = doc.CreateElement(@"Test");
+            Batch.AddAttribute(doc, test, @"DbId", Id);
+            Batch.AddAttribute(doc, test, @"Duration", (int)Duration.TotalMilliseconds);
+            Batch.AddAttribute(doc, test, @"WarningInterval", (int)WarningInterval.TotalMilliseconds);
+            Batch.AddAttribute(doc, test, @"TestTemplate", TestTemplate.Name);
+            Batch.AddAttribute(doc, test, @"TestType", (int)TestTemplate.Type);
+            Batch.AddAttribute(doc, test, @"Number", Number);
+            Batch.AddAttribute(doc, test, @"Category", TestTemplate.Category.Name);
+            Batch.AddAttribute(doc, test, @"ServiceUrl1", ServiceUrl1);
+            Batch.AddAttribute(doc, test, @"ServiceUrl2", ServiceUrl2);
+
+            var nodeQuestions = Batch.CreateNode(doc, test, @"TestQuestions", null);
+
+            foreach (var tq in TestQuestions)
             {
-                this.MAC1 = macAddress;
-                return false;
+                var node = tq.Serialize(doc);
+                nodeQuestions.AppendChild(node);
             }
 
-            if (string.IsNullOrEmpty(this.MAC2))
-                this.MAC2 = macAddress;
-
-            return true;
+            return test;
         }
-        #endregion [ Initialize ]
-        #endregion [ Properties ]
+
+        /// <summary>
+        /// Deserializes Test
+        /// </summary>
+        /// <param name="element">Source XmlElement</param>
+        internal static Test Deserialize(XmlElement element)
+        {
+            Test test = new Test
+            {
+                Id = Convert.ToInt64(element.Attributes["DbId"].Value),
+                TestTemplate =
+                    new TestTemplate
+                    {
+                        Name = element.Attributes["TestTemplate"].Value,
+                        Type = (TestType)Convert.ToInt32(element.Attributes["TestType"].Value),
+                        Category = new QuestionCategory { Name = element.Attributes["Category"].Value }
+                    },
+                Duration = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(element.Attributes["Duration"].Value)),
+                WarningInterval =
+                    new TimeSpan(0, 0, 0, 0, Convert.ToInt32(element.Attributes["WarningInterval"].Value)),
+                Number = Convert.ToInt32(element.Attributes["Number"].Value),
+                ServiceUrl1 = element.Attributes["ServiceUrl1"].Value,
+                ServiceUrl2 = element.Attributes["ServiceUrl2"].Value
+            };
+
+            //Create Test questions
+            var questionNode = element.SelectNodes("TestQuestion");
+            foreach (XmlElement xmlElement in questionNode)
+            {
+                var question = TestQuestion.Deserialize(xmlElement);
+                question.Test = test;
+                test.TestQuestions.Add(question);
+            }
+            return test;
+        }
+
+        /// <summary>
+        /// Serializes Test result
+        /// </summary>
+        internal XmlElement SerializeResult(XmlDocument doc)
+        {
+            XmlElement test = doc.CreateElement(@"Test");
+            Batch.AddAttribute(doc, test, @"DbId", Id);
+            Batch.AddAttribute(doc, test, @"DateOpened", DateOpened);
+            Batch.AddAttribute(doc, test, @"DateStarted", DateStarted);
+            Batch.AddAttribute(doc, test, @"DateEnded", DateEnded);
+
+            var nodeQuestions = Batch.CreateNode(doc, test, @"TestQuestions", null);
+
+            foreach (var tq in TestQuestions)
+            {
+                var node = tq.SerializeResult(doc);
+                nodeQuestions.AppendChild(node);
+            }
+
+            return test;
+        }
+
+        /// <summary>
+        /// Deserializes Test result
+        /// </summary>
+        internal static Test DeserializeResult(XmlElement element)
+        {
+            Test test = new Test
+            {
+                Id = Convert.ToInt64(element.Attributes["DbId"].Value),
+                DateOpened = Convert.ToDateTime(element.Attributes["DateOpened"].Value),
+                DateStarted = Convert.ToDateTime(element.Attributes["DateStarted"].Value),
+                DateEnded = Convert.ToDateTime(element.Attributes["DateEnded"].Value),
+            };
+
+            //Create Test questions
+            var questionNode = element.SelectNodes("TestQuestion");
+            foreach (XmlElement xmlElement in questionNode)
+            {
+                var question = TestQuestion.DeserializeResult(xmlElement);
+                question.Test = test;
+                test.TestQuestions.Add(question);
+            }
+            return test;
+        }
+
+        public class TestComparer : IComparer<Test>
+        {
+            public int Compare(Test x, Test y)
+            {
+                if (x.Number > y.Number) return 1;
+                if (x.Number == y.Number) return 0;
+                return -1;
+            }
+        }
     }
 }
