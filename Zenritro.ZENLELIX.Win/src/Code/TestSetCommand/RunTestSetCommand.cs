@@ -52,11 +52,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                         // Clearing the queue ensures that no save or reopen command runs after a
                         // cancel.
                         context.TestSetCommands.Clear();
-                        foreach (var gadget in test.Gadgets)
-                        {
-                            if (gadget.Type == GadgetType.BinaryProcess)
-                                Program.gadgetProcessControl.DisallowGadget(gadget);
-                        }
+                        DisallowBinaryProcessGadgets(test);
                         return;
                     }
                 }
@@ -84,11 +80,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                     if (formResult != DialogResult.OK)
                     {
                         context.TestSetCommands.Clear();
-                        foreach (var gadget in test.Gadgets)
-                        {
-                            if (gadget.Type == GadgetType.BinaryProcess)
-                                Program.gadgetProcessControl.DisallowGadget(gadget);
-                        }
+                        DisallowBinaryProcessGadgets(test);
                         return;
                     }
                 
@@ -98,11 +90,7 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                     }
                 }
 
-                foreach (var gadget in test.Gadgets)
-                {
-                    if (gadget.Type == GadgetType.BinaryProcess)
-                        Program.gadgetProcessControl.DisallowGadget(gadget);
-                }
+                DisallowBinaryProcessGadgets(test);
                 
             }
 
@@ -133,6 +121,16 @@ namespace Zenritro.ZENLELIX.Win.Code.TestSetCommand
                 {
                     context.TestSetCommands.Enqueue(new OpenTestSetCommand(headless));
                 }
+            }
+        }
+
+        // Ends the binary-process gadgets that were allowed for the test.
+        private static void DisallowBinaryProcessGadgets(Test test)
+        {
+            foreach (var gadget in test.Gadgets)
+            {
+                if (gadget.Type == GadgetType.BinaryProcess)
+                    Program.gadgetProcessControl.DisallowGadget(gadget);
             }
         }
     }
