@@ -306,6 +306,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             string marker = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Test test = TestBuilder.Sample();
             test.Gadgets.Add(new Gadget { Name = "Reader", Type = GadgetType.BinaryProcess, Resource = Program(marker) });
+            Func<bool> gadgetRunning = () => File.Exists(marker) && File.ReadAllText(marker).EndsWith("\n");
             Zenritro.ZENLELIX.Business.AppContext.Current.CurrentTestSet = test.TestSet;
             string info = null;
             bool runningDuringTest = false;
@@ -316,7 +317,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                     if (closeInfo)
                     {
                         // the gadget runs from before the dialog; closing the dialog ends the run
-                        Assert.True(StudentDriver.Wait(() => File.Exists(marker) && File.ReadAllText(marker).EndsWith("\n"), 10));
+                        Assert.True(StudentDriver.Wait(gadgetRunning, 10));
                         form.Close();
                         return;
                     }
@@ -324,7 +325,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 })
                 .On<FormTest>(form =>
                 {
-                    runningDuringTest = StudentDriver.Wait(() => File.Exists(marker) && File.ReadAllText(marker).EndsWith("\n"), 10);
+                    runningDuringTest = StudentDriver.Wait(gadgetRunning, 10);
                     StudentDriver.Find<Button>(form, "btnAbort").PerformClick();
                 });
 
