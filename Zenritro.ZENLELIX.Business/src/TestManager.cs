@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using System.Security.Cryptography;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using Zenritro.ZENLELIX.Business.ModelCP2.Serialization;
 using Zenritro.ZENLELIX.Business.Service;
 
 namespace Zenritro.ZENLELIX.Business
@@ -80,7 +81,7 @@ namespace Zenritro.ZENLELIX.Business
             {
                 using (var zip = new System.IO.Compression.GZipStream(input, System.IO.Compression.CompressionMode.Decompress))
                 {
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter { Binder = new RequestedTypeBinder<T>() };
                     return (T)formatter.Deserialize(zip);
                 }
             }
@@ -100,7 +101,7 @@ namespace Zenritro.ZENLELIX.Business
         {
             using (var input = new MemoryStream(Convert.FromBase64String(str)))
             {
-                IFormatter formatter = new BinaryFormatter();
+                IFormatter formatter = new BinaryFormatter { Binder = new RequestedTypeBinder<T>() };
                 return (T)formatter.Deserialize(input);
             }
         }
@@ -164,6 +165,18 @@ namespace Zenritro.ZENLELIX.Business
         {
             return string.Format("{0}.{1}", testKey, studentKey).ToUpperInvariant();
 
+        }
+
+        // Binds T, the types derived from it (an Image is written as a Bitmap) and the types of T's serialized fields
+        private sealed class RequestedTypeBinder<T> : SerializationBinder
+        {
+            private readonly SerializationBinder _fieldTypes = new ReflectionSerializer<object>.DeclaredTypeBinder(typeof(T));
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(assemblyName, typeName), false);
+                return type != null && typeof(T).IsAssignableFrom(type) ? type : _fieldTypes.BindToType(assemblyName, typeName);
+            }
         }
     }
 }

@@ -638,6 +638,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1.Serialization
                                             using (MemoryStream ms = new MemoryStream(buffer))
                                             {
                                                 BinaryFormatter formatter = new BinaryFormatter();
+                                                formatter.Binder = new ModelCP2.Serialization.ReflectionSerializer<T>.DeclaredTypeBinder(propertyInfo.PropertyType);
                                                 value = formatter.Deserialize(ms);
                                             }
                                         }

@@ -1105,7 +1105,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
         }
 
         // Binds only the declared property type and the types reachable through its serialized fields
-        private sealed class DeclaredTypeBinder : SerializationBinder
+        internal sealed class DeclaredTypeBinder : SerializationBinder
         {
             private readonly HashSet<Type> _allowedTypes = new HashSet<Type>();
 

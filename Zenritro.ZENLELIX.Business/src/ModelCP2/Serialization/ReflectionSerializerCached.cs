@@ -635,6 +635,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                           using (var memStr = new MemoryStream(bytes))
                           {
                             var binaryFormatter = new BinaryFormatter();
+                            binaryFormatter.Binder = new ReflectionSerializer<T>.DeclaredTypeBinder(prop.PropertyType);
                             val = binaryFormatter.Deserialize(memStr);
                           }
                         }
