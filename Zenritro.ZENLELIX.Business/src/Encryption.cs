@@ -160,9 +160,9 @@ namespace Zenritro.ZENLELIX.Business
                     Rfc2898DeriveBytes deriveBytesIV = new Rfc2898DeriveBytes(IV, ivBytes, iterations);
                     try
                     {
-                        // Max Key and Min(!) IV Size is used
+                        // Max Key Size is used, the IV is one block
                         byte[] keyData = deriveBytesKey.GetBytes(provider.LegalKeySizes[0].MaxSize / 8);
-                        byte[] ivData = deriveBytesIV.GetBytes(provider.LegalKeySizes[0].MinSize / 8);
+                        byte[] ivData = deriveBytesIV.GetBytes(provider.BlockSize / 8);
 
                         if (encrypt)
                         {

@@ -50,5 +50,13 @@ namespace Zenritro.ZENLELIX.Tests.Business
 
             Assert.ThrowsAny<Exception>(() => _serializer.Deserialize(xml, TestManager.GetCryptKey(Sample.TestKey, "STUDENT2")));
         }
+
+        [Fact]
+        public void TextEncryptedWithAnAlgorithmOfSmallestKeyBelowItsBlockSizeIsReadBack()
+        {
+            string encrypted = Encryption.EncryptSym(Sample.QuestionText, Key, Encryption.CryptoAlgorithmType.RC2);
+
+            Assert.Equal(Sample.QuestionText, Encryption.DecryptSym(encrypted, Key, Encryption.CryptoAlgorithmType.RC2));
+        }
     }
 }
