@@ -147,7 +147,7 @@ namespace Zenritro.ZENLELIX.Business.Model
             {
                 Id = Convert.ToInt64(dataNode.Attributes["Id"].Value),
                 Number = Convert.ToInt32(dataNode.Attributes["Number"].Value),
-                Points = Convert.ToInt32(dataNode.Attributes["Points"].Value),
+                Points = Convert.ToDecimal(dataNode.Attributes["Points"].Value),
                 Question = question
             };
 

@@ -170,7 +170,7 @@ namespace Zenritro.ZENLELIX.Business.Model
             };
 
             //Create Test questions
-            var questionNode = element.SelectNodes("TestQuestion");
+            var questionNode = element.SelectNodes("TestQuestions/TestQuestion");
             foreach (XmlElement xmlElement in questionNode)
             {
                 var question = TestQuestion.Deserialize(xmlElement);
@@ -216,7 +216,7 @@ namespace Zenritro.ZENLELIX.Business.Model
             };
 
             //Create Test questions
-            var questionNode = element.SelectNodes("TestQuestion");
+            var questionNode = element.SelectNodes("TestQuestions/TestQuestion");
             foreach (XmlElement xmlElement in questionNode)
             {
                 var question = TestQuestion.DeserializeResult(xmlElement);

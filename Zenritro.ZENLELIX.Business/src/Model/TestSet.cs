@@ -89,7 +89,7 @@ namespace Zenritro.ZENLELIX.Business.Model
         public string ToString2Client()
         {
             var xmlDocument = new XmlDocument();
-            ToXmlElement2Client(xmlDocument);
+            xmlDocument.AppendChild(ToXmlElement2Client(xmlDocument));
             return xmlDocument.InnerXml;
         }
 
