@@ -2075,10 +2075,17 @@ namespace Zenritro.ZENLELIX.Win
 
 		private void DownloadAndProcessBatch_OnCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			var result = (BatchResult)e.Result;
 			// hide progress form
 			progressForm.Close();
 
+			if (e != null && e.Error != null)
+			{
+				LogManager.Error("DownloadAndProcessBatch", e.Error);
+				AppMessageBox.Show(this, string.Format(Resources.MSG_ErrorDownloadBatch, Environment.NewLine, e.Error),
+					Resources.MSG_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			var result = (BatchResult)e.Result;
 			if (result.Result == DownloadAndProcessBatchResultEnum.Success)
 			{
 				if (MiniLinq.Any(result.DownloadedTestSets, pair => pair.Value != Consts.WrongInt))
@@ -2087,13 +2094,6 @@ namespace Zenritro.ZENLELIX.Win
 					ReloadSettings();
 					ShowDownloadedTestSetsCount(result.DownloadedTestSets);
 				}
-				return;
-			}
-			if (e != null && e.Error != null)
-			{
-				LogManager.Error("DownloadAndProcessBatch", e.Error);
-				AppMessageBox.Show(this, string.Format(Resources.MSG_ErrorDownloadBatch, Environment.NewLine, e.Error),
-					Resources.MSG_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			if (result.Result != DownloadAndProcessBatchResultEnum.Success && result.BatchTypes.Contains(BatchType.Tests))

@@ -181,8 +181,9 @@ namespace Zenritro.ZENLELIX.Win.Code
             }
             catch (Exception)
             {
-                // Drop temporary file.
+                // Drop temporary file, the original stays.
                 File.Delete(tempFile);
+                return;
             }
 
             // Replace original file with fixed one.
