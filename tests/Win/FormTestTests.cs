@@ -1,11 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zenritro.ZENLELIX.Business.ModelCP2;
+using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy;
+using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test;
 using Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test.Data;
 using Zenritro.ZENLELIX.TestServer;
 using Zenritro.ZENLELIX.Win;
@@ -198,6 +202,59 @@ namespace Zenritro.ZENLELIX.Tests.Win
 
                 Assert.Equal(new[] { Resources.MSG_TaskUnavailableHeader, Resources.MSG_TaskUnavailableHeader }, driver.Boxes);
                 Assert.Same(second, driver.Proxy.CurrentTestLet);
+            });
+        }
+
+        [Fact]
+        public void TestletOfOpenTasksOnlyGivesWayToTheNextTestlet()
+        {
+            Test test = TestBuilder.NewTest(new[] { TestBuilder.Task(TestTaskType.Open, "Describe your way to school.", null, TestAnswerType.MultilineTextBox, "") });
+            var second = new Testlet();
+            second.TestTasks.Add(TestBuilder.Task(TestTaskType.Basic, "Second part", null, TestAnswerType.TextBox, "x"));
+            test.Testlet.Testlets.Add(second);
+            TestBuilder.Link(test.Testlet, test);
+
+            FormTestDriver.Run(test, driver =>
+            {
+                driver.Click("btnNextTest");
+                Assert.Same(second, driver.Proxy.CurrentTestLet);
+            });
+        }
+
+        [Fact]
+        public void ProxyMovesIntoTheTestletItOpensAndCountsATasksTimeOnce()
+        {
+            Test test = TimedTest(TimeSpan.FromMinutes(10));
+            var clock = Stopwatch.StartNew();
+            ITestProxy proxy = new ClientProxyProvider().CreateTestProxy(test);
+
+            // the pause screen stops the time keeping and starts it again
+            Thread.Sleep(300);
+            proxy.TimeKeeping.StopTimeKeeping();
+            proxy.TimeKeeping.StartTimeKeeping();
+            Thread.Sleep(300);
+            proxy.TimeKeeping.StopTimeKeeping();
+            clock.Stop();
+            Assert.InRange(test.Testlet.TestTasks[0].Spent, TimeSpan.FromMilliseconds(600), clock.Elapsed);
+
+            // on from the last task of the only testlet loaded
+            Assert.True(proxy.NextTestTask());
+            Assert.True(proxy.NextTestTask());
+            Assert.Same(test.Testlet.Testlets[0], proxy.CurrentTestLet);
+            Assert.Equal(0, proxy.CurrentTaskIndex);
+        }
+
+        [Fact]
+        public void ImageMapLeavesOutAMalformedRegionOfItsMetadata()
+        {
+            Test test = TestBuilder.Sample();
+            test.Testlet.TestTasks[2].Task.ResourcePost.Metadata += "/Left, 0, 0";
+
+            FormTestDriver.Run(test, driver =>
+            {
+                driver.Click(driver.TaskLabels().Single(label => ((ITestTaskInfo)label.Tag).Number == 3));
+                Assert.Equal("PictureMap", driver.AnswerControl.GetType().Name);
+                Assert.Equal(new[] { "Left", "Right" }, driver.Proxy.GetTaskAsPictureMap().Regions.Select(region => region.Name));
             });
         }
 

@@ -106,7 +106,8 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
                 }
             }
 
-            int level = (int)((Points / TotalPoints) * 100);
+            // without points to judge (no own tasks, or open tasks only) the level counts as reached: the difficulty stays
+            int level = TotalPoints == 0 ? Level1 : (int)((Points / TotalPoints) * 100);
             int priority = Difficulity;
             if (level < Level1 && Level1 != 0)
             {

@@ -334,6 +334,8 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test
             {
                 if (OpenNextTestlet(gotoTestletFirstTask) == null)
                     return false;
+                currentTaskLetIndex = usedTestlets.Count - 1;
+                currentTaskIndex = 0;
             }
             else
             {

@@ -35,18 +35,18 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.PictureMap.Helpers
                     trimProperties.Add(property.Trim()); 
 
                 if (trimProperties.Count != 5)
-                    return null;
+                    continue;
 
                 int[] intStringValues = new int[4];
                 int i;
                 for (i = 0; i < 4; i++)
                 {
                     if (!int.TryParse(trimProperties[i + 1], out intStringValues[i]))
-                        return null;
+                        break;
                 }
 
-                // Remove all fields with the wrong name.
-                bool isPictureMapRegion = IsPictureMapRegion(questionWithAnswers, trimProperties[0]);
+                // Remove all fields with the wrong form or name.
+                bool isPictureMapRegion = i == 4 && IsPictureMapRegion(questionWithAnswers, trimProperties[0]);
                 if (isPictureMapRegion)
                 {
                     result.Add(new PictureMapRegion(

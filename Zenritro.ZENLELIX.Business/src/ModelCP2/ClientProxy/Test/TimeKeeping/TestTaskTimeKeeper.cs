@@ -33,6 +33,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test.TimeKeeping {
         public void StopStopwatch() {
             _stopwatch.Stop();
             _testTask.Spent += _stopwatch.Elapsed;
+            _stopwatch.Reset();
         }
         public void ResetStopwatch() {
             _stopwatch.Reset();
