@@ -336,7 +336,7 @@ namespace Zenritro.ZENLELIX.Win.Code
 
                             Zenritro.ZENLELIX.Business.ModelCP2.Serialization.FileStreamOperation.Copy(fs, temporaryFileStream, end - start);
 
-                            data = Encoding.UTF8.GetBytes("</Resources>");
+                            data = Encoding.UTF8.GetBytes(xmlFooter);
                             temporaryFileStream.Write(data, 0, data.Length);
                         }
 
