@@ -332,10 +332,8 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test
             bool lastTl = usedTestlets.Count - 1 == currentTaskLetIndex;
             if (lastTl)
             {
-                if (OpenNextTestlet(gotoTestletFirstTask) == null)
+                if (OpenNextTestlet(true) == null)
                     return false;
-                currentTaskLetIndex = usedTestlets.Count - 1;
-                currentTaskIndex = 0;
             }
             else
             {
