@@ -1883,7 +1883,7 @@ namespace Zenritro.ZENLELIX.Win
 		private Dictionary<FileInfo, long> PrepareDataForDistribution()
 		{
 			var filesAndTestCampaings = new Dictionary<FileInfo, long>();
-			var selectedRows = dataGridView1.Rows;
+			var selectedRows = dataGridView1.SelectedRows;
 			if (selectedRows == null || selectedRows.Count == 0)
 				return new Dictionary<FileInfo, long>();
 

@@ -224,8 +224,13 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 }
                 d.Click("btnSaveTestStations_Click");
 
+                // the campaign's rows are selected, the tutorial's is not: its test set, resources and info stay here
+                foreach (DataGridViewRow row in d.Find<DataGridView>("dataGridView1").Rows)
+                {
+                    row.Selected = CampaignKeys.Contains(AdminDriver.Key(row));
+                }
                 d.Click("btnDistributeSelected_Click");
-                Assert.StartsWith(string.Format(Resources.DistributeLabelMessage, (AllKeys.Length + 4) * folders.Length, 0), d.Info);
+                Assert.StartsWith(string.Format(Resources.DistributeLabelMessage, (CampaignKeys.Length + 2) * folders.Length, 0), d.Info);
 
                 AdminDriver.Finish("AB12CD", "K7M2P9");
                 string finished = Delivered().Single().FileName;
@@ -242,11 +247,21 @@ namespace Zenritro.ZENLELIX.Tests.Win
             {
                 Assert.Equal(new[] { "Resources.30.xml", "TestCampaignInfo.xml" }.Concat(CampaignKeys.Select(k => "TestSet_" + k + ".xml")),
                     Directory.GetFiles(Path.Combine(folder, "Repository", Campaign)).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+                Assert.False(Directory.Exists(Path.Combine(folder, "Repository", DataGenerator.TutorialId.ToString(CultureInfo.InvariantCulture))));
             }
             Assert.True(File.Exists(Path.Combine(AppContext.Current.DeliveryPath, "PC02", Campaign, "TestSet_AB12CD.xml")));
 
             AdminDriver.Run(d => Assert.Equal(new[] { "PC01", "PC02" },
                 d.Find<DataGridView>("dataGridViewTestStations").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(AdminDriver.Key)));
+        }
+
+        [Fact]
+        public void SavingStationsDropsARepeatedNameAndKeepsAStationWithoutOne()
+        {
+            var group = new TestStationsGroup(new List<TestStation> { new TestStation("PC01", "/a"), new TestStation("PC01", "/b"), new TestStation(null, "/c") });
+            Assert.False(group.HaveUniqueIds);
+            group.NormalizeTestStations();
+            Assert.Equal(new[] { "/a", "/c" }, group.TestStations.Select(s => s.Path));
         }
 
         [Fact]
@@ -266,12 +281,19 @@ namespace Zenritro.ZENLELIX.Tests.Win
             }
 
             Directory.CreateDirectory(AppContext.Current.DeliveryPath);
+            // a third file of the first station is locked while the files are collected
+            string locked = Path.Combine(stations[0].Path, "Delivery", Campaign, "TestSet_AB12CD_2.xml");
+            File.WriteAllText(locked, "<TestSet />");
             var collect = new ProxyClient(stations, "Repository", "Delivery");
-            collect.CollectFiles();
+            using (new FileStream(locked, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                collect.CollectFiles();
+            }
+            File.Delete(locked);
             var again = new ProxyClient(stations, "Repository", "Delivery");
             again.CollectFiles();
 
-            Assert.Equal(4, collect.NumberOfCopiedFiles);
+            Assert.Equal(new[] { 4, 1, 0 }, new[] { collect.NumberOfCopiedFiles, collect.NumberOfProblemFiles, collect.NumberOfOtherErrors });
             Assert.Equal(new[] { 0, 4 }, new[] { again.NumberOfCopiedFiles, again.NumberOfExistingFiles });
             foreach (TestStation station in stations)
             {

@@ -597,42 +597,45 @@ namespace Zenritro.ZENLELIX.Win.Code
                         {
                             try
                             {
-                                Directory.CreateDirectory(Path.GetDirectoryName(adminDeliveryFilePath));
-                                File.Copy(testStationRepositoryFile.FullName, adminDeliveryFilePath, false);
-                                this.LogCollectTestsMessage("Recolectado", testStationRepositoryFile, testStation);
-                                this.NumberOfCopiedFiles += 1;
-                            }
-                            catch (UnauthorizedAccessException)
-                            {
-                                throw new CollectTestException(Resources.UserDontCopyPermission, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (ArgumentNullException)
-                            {
-                                throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (ArgumentException)
-                            {
-                                throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (PathTooLongException)
-                            {
-                                throw new CollectTestException(Resources.PathToSFTooLong, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (DirectoryNotFoundException)
-                            {
-                                throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (FileNotFoundException)
-                            {
-                                throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (IOException)
-                            {
-                                throw new CollectTestException(Resources.SFOnlyForRead, testStationRepositoryFile.Name, testStation);
-                            }
-                            catch (NotSupportedException)
-                            {
-                                throw new CollectTestException(Resources.SFBadFormat, testStationRepositoryFile.Name, testStation);
+                                try
+                                {
+                                    Directory.CreateDirectory(Path.GetDirectoryName(adminDeliveryFilePath));
+                                    File.Copy(testStationRepositoryFile.FullName, adminDeliveryFilePath, false);
+                                    this.LogCollectTestsMessage("Recolectado", testStationRepositoryFile, testStation);
+                                    this.NumberOfCopiedFiles += 1;
+                                }
+                                catch (UnauthorizedAccessException)
+                                {
+                                    throw new CollectTestException(Resources.UserDontCopyPermission, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (ArgumentNullException)
+                                {
+                                    throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (ArgumentException)
+                                {
+                                    throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (PathTooLongException)
+                                {
+                                    throw new CollectTestException(Resources.PathToSFTooLong, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (DirectoryNotFoundException)
+                                {
+                                    throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (FileNotFoundException)
+                                {
+                                    throw new CollectTestException(Resources.PathToSFNotValid, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (IOException)
+                                {
+                                    throw new CollectTestException(Resources.SFOnlyForRead, testStationRepositoryFile.Name, testStation);
+                                }
+                                catch (NotSupportedException)
+                                {
+                                    throw new CollectTestException(Resources.SFBadFormat, testStationRepositoryFile.Name, testStation);
+                                }
                             }
                             catch (CollectTestException collectException)
                             {

@@ -74,7 +74,11 @@ namespace Zenritro.ZENLELIX.Win.Code
 
             foreach (TestStation currentTestStation in this.TestStations)
             {
-                if (!knownIds.ContainsKey(currentTestStation.Id))
+                if (currentTestStation.Id == null)
+                {
+                    normalizedList.Add(currentTestStation);
+                }
+                else if (!knownIds.ContainsKey(currentTestStation.Id))
                 {
                     normalizedList.Add(currentTestStation);
                     knownIds.Add(currentTestStation.Id, true);
