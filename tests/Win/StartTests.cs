@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
+using Zenritro.ZENLELIX.Business.ModelCP2;
 using Zenritro.ZENLELIX.Win.Code;
 using AppContext = Zenritro.ZENLELIX.Business.AppContext;
 
@@ -82,6 +84,16 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 {
                     Assert.True(Directory.Exists(Path.Combine(repository, folder)), folder);
                 }
+
+                // the test sets of the reserved campaign are brought to the model version, other files stay
+                string testSet = Path.Combine(repository, "32660", "TestSet_1.xml");
+                string other = Path.Combine(repository, "32660", "Resources.30.xml");
+                File.WriteAllText(testSet, "<TestSet Version=\"1.0\" Name=\"Maths;\" />");
+                File.WriteAllText(other, "<TestSet Version=\"1.0\" Name=\"Maths;\" />");
+                TestSetCleanup.DegeneratedCampaign();
+                XElement fixedTestSet = XElement.Load(testSet);
+                Assert.Equal(new[] { TestSet.ExpectedModelVersion.ToString(), "Maths" }, new[] { (string)fixedTestSet.Attribute("Version"), (string)fixedTestSet.Attribute("Name") });
+                Assert.Equal("1.0", (string)XElement.Load(other).Attribute("Version"));
             }
             finally
             {

@@ -100,9 +100,9 @@ namespace Zenritro.ZENLELIX.Win.Code
         }
 
         /// <summary>
-        /// Fix all records in the reserved folder to the given version.
+        /// Fix all records of the given file mask in the reserved folder to the expected model version.
         /// </summary>
-        private static void DegeneratedCampaignFolder(string testSetPath, string version)
+        private static void DegeneratedCampaignFolder(string testSetPath, string fileMask)
         {
             // Get path to reserved folder.
             string testSetDegeneratedPath = Path.Combine(testSetPath, RESERVED_ID_MAX.ToString(CultureInfo.InvariantCulture));
@@ -114,14 +114,14 @@ namespace Zenritro.ZENLELIX.Win.Code
             }
 
             // Collect all XML master records from the directory.
-            string[] testSets = Directory.GetFileSystemEntries(testSetDegeneratedPath, "*.xml");
+            string[] testSets = Directory.GetFileSystemEntries(testSetDegeneratedPath, fileMask);
 
             // Loop all records.
             foreach (string file in testSets)
             {
                 try
                 {
-                    DegeneratedCampaign(file, version);
+                    DegeneratedCampaign(file, TestSet.ExpectedModelVersion.ToString());
                 }
                 catch (Exception)
                 { }
