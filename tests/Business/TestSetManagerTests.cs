@@ -42,7 +42,12 @@ namespace Zenritro.ZENLELIX.Tests.Business
             TestSetIdentifier found = Assert.Single(_manager.FindTestSetsInRepository(Sample.TestKey.ToLowerInvariant()));
             Assert.Equal(Sample.CampaignId, found.TestCampaignContainerId);
             Assert.Equal(Sample.TestKey, Assert.Single(_manager.GetTestSetsFromCampaign(Sample.CampaignId)).TestKey);
-            Assert.Equal("Mathematics", _manager.LoadTestSetHeaderFromRepository(found).Name);
+            // another station reads the same file of the shared repository meanwhile
+            string path = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Repository).GetTestSetPath(found);
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal("Mathematics", _manager.LoadTestSetHeaderFromRepository(found).Name);
+            }
             Assert.Equal(Sample.QuestionText, Sample.FirstQuestion(_manager.LoadTestSetFromRepository(found, Sample.StudentKey).Tests[0]).Question.QuestionText);
             Assert.Null(_manager.LoadTestSetFromRepository(found, "STUDENT2"));
             Assert.Empty(_manager.FindTestSetsInRepository("XYZWV"));

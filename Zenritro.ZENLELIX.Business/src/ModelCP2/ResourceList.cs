@@ -124,7 +124,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
                 return 0;
             }
 
-            FileStream sourceStream = new FileStream(sourceFileName, FileMode.Open);
+            FileStream sourceStream = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read);
 
             ResourceList sourceResources = ResourceList.FromFileLazy(sourceStream, null, null);//resources from the source file
 
@@ -221,7 +221,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
             }
             try
             {
-                using (FileStream stream = new FileStream(fileName, FileMode.Open))
+                using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 using (XmlReader reader = XmlReader.Create(stream))
                 {
                     string deserializationXML = FilterResourceDocumentById(reader, ids);

@@ -595,7 +595,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
                 TestSetXmlHeader result = null;
                 try
                 {
-                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                     {
                         using (XmlReader reader = XmlReader.Create(fileStream))
                         {
