@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -294,9 +295,11 @@ namespace Zenritro.ZENLELIX.Tests.Win
             test.Testlet.TestTasks[0].Task.ResourcePost = video;
             test.Testlet.TestTasks[1].Task.ResourcePre = Media(ResourceType.File, "worksheet.pdf", null);
             test.Resources.Resources.Add(new Resource { ResourceId = 90, Type = ResourceType.Text, Name = "Formulas", Text = "a + b = c" });
+            MediaStatusBar statusBar = null;
 
             FormTestDriver.Run(test, driver =>
             {
+                statusBar = MediaSingleton.Instance.MediaStatusBar;
                 Button play = FormTestDriver.All<Button>(driver.Find<ResourceControl>("userControlErstellen_preresource")).Single();
                 for (int i = 1; i <= 2; i++)
                 {
@@ -321,6 +324,9 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 Assert.IsType<ResourceForm>(driver.Dialogs.Single());
                 Assert.Equal(new[] { "Formulas" }, driver.Boxes);
             });
+            // the audio bar goes with the test form, and its player with it
+            Assert.True(statusBar.IsDisposed);
+            Assert.True(((Control)typeof(MediaStatusBar).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(statusBar)).IsDisposed);
         }
 
         /// <summary>

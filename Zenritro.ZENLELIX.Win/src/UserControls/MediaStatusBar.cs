@@ -257,6 +257,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
         /// </summary>
         private void InitializeComponent2()
         {
+            this.components = new Container();
             this.volumeTrackBar = new TrackBar();
             this.label = new Label();
             this.progressBar = new ProgressBar();
