@@ -35,7 +35,9 @@ namespace Zenritro.ZENLELIX.Win.UserControls
 
         public CompositeTaskControl(ICompositeTask _compositeTask)
         {            
+            this.ParentChanged += CompositeTaskControl_ParentChanged;
             _ScrollTimer.Tick += _ScrollTimer_Tick;
+            InitializeFromTask(_compositeTask);
         }
 
         public ICompositeTask CompositeTask

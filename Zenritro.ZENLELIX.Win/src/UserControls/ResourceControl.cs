@@ -154,7 +154,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
             this.Controls.Clear();
             this.Visible = true;
             ControlMode = ResurceControlMode.Text;
-            if (String.IsNullOrEmpty(textOnly))
+            if (wbDescription == null || wbDescription.Parent != this)
             {
                 wbDescription = new MyWebBrowser(hwnd)
                 {

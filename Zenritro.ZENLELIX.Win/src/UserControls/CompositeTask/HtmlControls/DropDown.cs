@@ -80,7 +80,11 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 
                 this.TestAnswer = this._initialAnswer;
 
-                this._control.AttachEventHandler("onchange", delegate { this.OnAnswered(); });
+                this._control.AttachEventHandler("onchange", delegate
+                {
+                    this._control.SetAttribute("state", this._control.GetAttribute("selectedIndex"));
+                    this.OnAnswered();
+                });
             }
         }
 
@@ -119,6 +123,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
                     idx = this._testAnswers.IndexOf(value);
                 }
                 this._control.SetAttribute("state", idx.ToString(CultureInfo.InvariantCulture));
+                this._control.SetAttribute("selectedIndex", idx.ToString(CultureInfo.InvariantCulture));
             }
         }
 

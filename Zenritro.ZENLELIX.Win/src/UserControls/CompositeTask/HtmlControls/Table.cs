@@ -17,7 +17,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
         protected override string FormatStyle()
         {
             string style = string.Format("position:{0};left:{1}px;top:{2}px;",
-                Common.POSITION_ABSOLUTE, Common.DEFAULT_OFFSET);
+                Common.POSITION_ABSOLUTE, Common.DEFAULT_OFFSET, Common.DEFAULT_OFFSET);
             return style;
         }
     }
