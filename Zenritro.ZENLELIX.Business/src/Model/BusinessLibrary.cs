@@ -125,29 +125,29 @@ namespace Zenritro.ZENLELIX.Business.Model
         internal static TestQuestion LoadFromXmlDataNode(XmlElement dataNode)
         {
             QuestionCategory category = new QuestionCategory();
-            if (dataNode.Attributes["CategoryId"] != null)
+            if (dataNode["CategoryId"] != null)
             {
-                category.Id = Convert.ToInt64(dataNode.Attributes["CategoryId"].Value);
+                category.Id = Convert.ToInt64(dataNode["CategoryId"].InnerText);
             }
-            if (dataNode.Attributes["CategoryName"] != null)
+            if (dataNode["CategoryName"] != null)
             {
-                category.Name = dataNode.Attributes["CategoryName"].Value;
+                category.Name = dataNode["CategoryName"].InnerText;
             }
             Question question = new Question
             {
-                Id = Convert.ToInt64(dataNode.Attributes["QASId"].Value),
-                Text = dataNode.Attributes["Text"].Value,
-                Description = dataNode.Attributes["Description"].Value,
-                LongDescription = dataNode.Attributes["LongDescription"].Value,
-                Type = (QuestionType)Convert.ToInt32(dataNode.Attributes["QuestionType"].Value),
+                Id = Convert.ToInt64(dataNode["QASId"].InnerText),
+                Text = dataNode["Text"].InnerText,
+                Description = dataNode["Description"].InnerText,
+                LongDescription = dataNode["LongDescription"].InnerText,
+                Type = (QuestionType)Convert.ToInt32(dataNode["QuestionType"].InnerText),
                 Category = category
             };
 
             TestQuestion testQuestion = new TestQuestion
             {
-                Id = Convert.ToInt64(dataNode.Attributes["Id"].Value),
-                Number = Convert.ToInt32(dataNode.Attributes["Number"].Value),
-                Points = Convert.ToDecimal(dataNode.Attributes["Points"].Value),
+                Id = Convert.ToInt64(dataNode["Id"].InnerText),
+                Number = Convert.ToInt32(dataNode["Number"].InnerText),
+                Points = Convert.ToDecimal(dataNode["Points"].InnerText),
                 Question = question
             };
 
@@ -190,16 +190,16 @@ namespace Zenritro.ZENLELIX.Business.Model
         {
             Question question = new Question
             {
-                Id = Convert.ToInt64(dataNode.Attributes["QASId"].Value),
-                Type = (QuestionType)Convert.ToInt32(dataNode.Attributes["QuestionType"].Value)
+                Id = Convert.ToInt64(dataNode["QASId"].InnerText),
+                Type = (QuestionType)Convert.ToInt32(dataNode["QuestionType"].InnerText)
             };
 
             TestQuestion testQuestion = new TestQuestion
             {
-                Id = Convert.ToInt64(dataNode.Attributes["Id"].Value),
+                Id = Convert.ToInt64(dataNode["Id"].InnerText),
                 Question = question,
-                Displayed = Convert.ToInt32(dataNode.Attributes["Displayed"].Value),
-                Spent = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(dataNode.Attributes["Spent"].Value))
+                Displayed = Convert.ToInt32(dataNode["Displayed"].InnerText),
+                Spent = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(dataNode["Spent"].InnerText))
             };
 
             XmlNodeList testAnswerNodes = dataNode.SelectNodes("TestAnswers/TestAnswer");

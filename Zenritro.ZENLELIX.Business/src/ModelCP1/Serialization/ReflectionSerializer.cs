@@ -208,7 +208,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1.Serialization
                                 if (encryptTheSegment)
                                 {
                                     var node = document.CreateNode(XmlNodeType.CDATA, name, string.Empty);
-                                    node.Value = this.GetValueAsString(serializeClassToNodeAttribute.EncryptedValuePropertyName, obj);
+                                    node.Value = this.GetValueAsString(((SerializeClassToNodeAttribute)propertyInfo.PropertyType.GetCustomAttributes(typeof(SerializeClassToNodeAttribute), false)[0]).EncryptedValuePropertyName, value);
                                     root.AppendChild(node);
                                 }
                                 else
@@ -335,7 +335,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1.Serialization
                                                         var isItemPseudoUnserializable = (bool)elementType.GetProperty("IsAlreadyEncrypted").GetValue(item, null);
                                                         var password = isItemPseudoUnserializable ? string.Empty : this.GetCryptPassword(propertyInfo, elementType, item);
 
-                                                        var result = typedReflectionSerializerType.GetMethod(MethodBase.GetCurrentMethod().Name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(reflectionSerializer, new object[] { document, item, false, password, serializeToNodeAttribute.Name });
+                                                        var result = typedReflectionSerializerType.GetMethod(MethodBase.GetCurrentMethod().Name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(reflectionSerializer, new object[] { document, item, false, password, null });
                                                         if (isItemPseudoUnserializable)
                                                         {
                                                             var node1 = document.CreateNode(XmlNodeType.CDATA, ((XmlNode)result).Name, string.Empty);

@@ -185,7 +185,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                                 if (bypassEncryptionInCDatas)
                                 {
                                     var dataNode = document.CreateNode(XmlNodeType.CDATA, cDatasNodeName, string.Empty);
-                                    dataNode.Value = GetEncryptedValueFromObject(nodeAttribute.EncryptedValuePropertyName, obj);
+                                    dataNode.Value = GetEncryptedValueFromObject(((SerializeClassToNodeAttribute)propertyInfo.PropertyType.GetCustomAttributes(typeof(SerializeClassToNodeAttribute), inherit: false)[0]).EncryptedValuePropertyName, value);
                                     node.AppendChild(dataNode);
                                 }
                                 else
@@ -324,7 +324,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                                                         bool objIsEncrypted = (bool)basicType.GetProperty("IsAlreadyEncrypted").GetValue(ox);
                                                         string instanceEncryptionPassword = objIsEncrypted ? String.Empty : this.getEncryptionPasswordFromTypeInstance(propertyInfo, basicType, ox);
                                                         MethodInfo methodInfo = serializerType.GetMethod(MethodInfo.GetCurrentMethod().Name, BindingFlags.Instance /* Instance */ | BindingFlags.NonPublic /* not public */);
-                                                        node2 = (XmlNode)methodInfo.Invoke(serializer, new object[] { document, ox, false, instanceEncryptionPassword, nodesAttribute.Name });
+                                                        node2 = (XmlNode)methodInfo.Invoke(serializer, new object[] { document, ox, false, instanceEncryptionPassword, null });
                                                         if (objIsEncrypted)
                                                         {
                                                             var cDatasSubNode = document.CreateNode(XmlNodeType.CDATA, node2.Name, string.Empty);

@@ -244,7 +244,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                   {
                     var val = xml.CreateNode(XmlNodeType.CDATA, nodeName, String.Empty);
                     val.Value = getPropertyValue(
-                      classAttribute.EncryptedValuePropertyName, source);
+                      ((SerializeClassToNodeAttribute)getTypeAttributes(prop.PropertyType, typeof(SerializeClassToNodeAttribute), false)[0]).EncryptedValuePropertyName, propVal);
                     result.AppendChild(val);
                   }
                   else
@@ -370,7 +370,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                               var entityPassword = childIsEncrypted
                                                       ? string.Empty
                                                       : getEncryptionPassword(prop, classType, entity);
-                              childNode = serializer.SerializeRecursive(xml, entity, false, entityPassword, attr.Name);
+                              childNode = serializer.SerializeRecursive(xml, entity, false, entityPassword, null);
                               if (childIsEncrypted)
                               {
                                 var contentEncrypted = xml.CreateNode(XmlNodeType.CDATA, childNode.Name, string.Empty);
