@@ -34,9 +34,8 @@ namespace Zenritro.ZENLELIX.Win.UserControls
         }
 
         public CompositeTaskControl(ICompositeTask _compositeTask)
+            : this()
         {            
-            this.ParentChanged += CompositeTaskControl_ParentChanged;
-            _ScrollTimer.Tick += _ScrollTimer_Tick;
             InitializeFromTask(_compositeTask);
         }
 

@@ -154,20 +154,17 @@ namespace Zenritro.ZENLELIX.Win.UserControls
             this.Controls.Clear();
             this.Visible = true;
             ControlMode = ResurceControlMode.Text;
-            if (wbDescription == null || wbDescription.Parent != this)
+            wbDescription = new MyWebBrowser(hwnd)
             {
-                wbDescription = new MyWebBrowser(hwnd)
-                {
-                    AllowWebBrowserDrop = false,
-                    IsWebBrowserContextMenuEnabled = false,
-                    ScrollBarsEnabled = false,
-                    WebBrowserShortcutsEnabled = false,
-                    Width = this.Width,
-                    Parent = this,
-                    Margin = new Padding(0, 0, 0, 0),
-                    Height = DefaultHeight
-                };
-            }
+                AllowWebBrowserDrop = false,
+                IsWebBrowserContextMenuEnabled = false,
+                ScrollBarsEnabled = false,
+                WebBrowserShortcutsEnabled = false,
+                Width = this.Width,
+                Parent = this,
+                Margin = new Padding(0, 0, 0, 0),
+                Height = DefaultHeight
+            };
             wbDescription.WebBrowserShortcutsEnabled = false;
             wbDescription.DocumentCompleted += DocumentCompleted;
             var content = BuildZENLELIXTextHtml(textOnly, FontSizeZENLELIX, "px", false);
