@@ -884,6 +884,13 @@ namespace Zenritro.ZENLELIX.Business.ModelCP1.Serialization
                 isNullable = true;
             }
 
+            // a null value is written as an empty string
+            if (isNullable && string.IsNullOrEmpty(value))
+            {
+                propertyInfo.SetValue(o, null, null);
+                return;
+            }
+
             switch (memberType.ToLowerInvariant())
             {
                 case "boolean":

@@ -905,6 +905,12 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
                 propType = propertyInfo.PropertyType.GenericTypeArguments[0].Name;
                 isNullable = true;
             }
+            // a null value is written as an empty string
+            if (isNullable && string.IsNullOrEmpty(val))
+            {
+                propertyInfo.SetValue(obj, null, null);
+                return;
+            }
 
             switch (propType.ToLowerInvariant())
             {

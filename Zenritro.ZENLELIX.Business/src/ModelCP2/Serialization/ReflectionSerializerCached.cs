@@ -117,14 +117,25 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
     
     public T Deserialize(String source, String password = null)
     {
-      var xmlSource = new XmlDocument();
-      xmlSource.XmlResolver = null;
-      xmlSource.LoadXml(source);
-      if (xmlSource.ChildNodes.Count != 1)
+      var currentCultureBefore = Thread.CurrentThread.CurrentCulture;
+      var currentUICultureBefore = Thread.CurrentThread.CurrentUICulture;
+      try
       {
-        throw new InvalidOperationException("Source document does have more than one root node");
+        Thread.CurrentThread.CurrentCulture  = Thread.CurrentThread.CurrentUICulture =  CultureInfo.InvariantCulture;
+        var xmlSource = new XmlDocument();
+        xmlSource.XmlResolver = null;
+        xmlSource.LoadXml(source);
+        if (xmlSource.ChildNodes.Count != 1)
+        {
+          throw new InvalidOperationException("Source document does have more than one root node");
+        }
+        return deserializeRecursive(xmlSource, xmlSource.ChildNodes[0], password, true);
       }
-      return deserializeRecursive(xmlSource, xmlSource.ChildNodes[0], password, true);
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = currentCultureBefore;
+        Thread.CurrentThread.CurrentUICulture = currentUICultureBefore;
+      }
     }
 
     public String Serialize(T source)
@@ -867,6 +878,12 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.Serialization
         }
         type = prop.PropertyType.GetGenericArguments()[0].Name;
         isNullableType = true;
+      }
+      // a null value is written as an empty string
+      if (isNullableType && String.IsNullOrEmpty(valueNode))
+      {
+        prop.SetValue(obj, null, null);
+        return;
       }
       switch (type.ToLowerInvariant())
       {
