@@ -243,6 +243,22 @@ namespace Zenritro.ZENLELIX.Tests.Win
             Assert.True(proxy.NextTestTask());
             Assert.Same(test.Testlet.Testlets[0], proxy.CurrentTestLet);
             Assert.Equal(0, proxy.CurrentTaskIndex);
+            // the tasks of both testlets loaded
+            Assert.Equal(3, proxy.GetNotAnsweredTaskCount());
+
+            // back over a testlet without tasks of its own to the last task before it
+            Test nested = TimedTest(TimeSpan.FromMinutes(10));
+            var middle = new Testlet();
+            middle.Testlets.Add(nested.Testlet.Testlets[0]);
+            nested.Testlet.Testlets.Clear();
+            nested.Testlet.Testlets.Add(middle);
+            TestBuilder.Link(nested.Testlet, nested);
+            proxy = new ClientProxyProvider().CreateTestProxy(nested);
+            proxy.OpenNextTestlet(true);
+            proxy.OpenNextTestlet(true);
+            Assert.True(proxy.PreviousTestTask());
+            Assert.Same(nested.Testlet, proxy.CurrentTestLet);
+            Assert.Equal(1, proxy.CurrentTaskIndex);
         }
 
         [Fact]

@@ -185,6 +185,8 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test
                 bool res = PreviousTestLet();
                 if (!res)
                     return false;
+                if (CurrentTestLet.TestTasks.Count == 0)
+                    return PreviousTestTask();
 
                 currentTaskIndex = CurrentTestLet.TestTasks.Count - 1;
             }
@@ -238,7 +240,8 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test
         public int GetNotAnsweredTaskCount()
         {
             int notAnsweredCount = 0;
-            foreach (TestTask tt in CurrentTestLet.TestTasks)
+            foreach (Testlet tl in usedTestlets)
+            foreach (TestTask tt in tl.TestTasks)
             {
                 if (!tt.IsAnswered)
                     notAnsweredCount++;
@@ -373,7 +376,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2.ClientProxy.Test
 
         public bool HasUnopenedTestlet()
         {
-            if (usedTestlets.Count > 0 && usedTestlets[usedTestlets.Count - 1].Testlets.Count > 0)
+            if (usedTestlets.Count > 0 && usedTestlets[usedTestlets.Count - 1].Testlets != null && usedTestlets[usedTestlets.Count - 1].Testlets.Count > 0)
             {
                 return true;
             }
