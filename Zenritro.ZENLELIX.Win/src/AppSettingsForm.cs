@@ -1491,6 +1491,7 @@ namespace Zenritro.ZENLELIX.Win
 			var repositoryPath = AppContext.Current.RepositoryPath;
 			var zipFileUnzipFolder = Path.Combine(repositoryPath, "ArchiveUnzipFoler");
 			var count = 0;
+			var clearedCampaigns = new List<long>();
 
 			foreach (var filename in filenames)
 			{
@@ -1500,8 +1501,6 @@ namespace Zenritro.ZENLELIX.Win
 
 
 				var files = FileSystemHelper.GetFiles(zipFileUnzipFolder, SearchOption.AllDirectories,"*.xml");
-
-				var clearedCampaigns = new List<long>();
 
 				var ccbResourceFilesAlreadyProcessed = new List<long>();
 

@@ -58,6 +58,8 @@ namespace Zenritro.ZENLELIX.Tests.Business
         {
             var info = new TestCampaignContainerInfo { TestCampaignContainerId = Sample.CampaignId, TestCampaignContainerName = "Spring", TestCampaignContainerType = TestCampaignContainerType.Skolni };
             _manager.CreateOrUpdateTestCampaignContainerInfoInRepository(info);
+            info.TestCampaignContainerName = "";
+            _manager.CreateOrUpdateTestCampaignContainerInfoInRepository(info);
             info.TestCampaignContainerName = "Autumn";
             _manager.CreateOrUpdateTestCampaignContainerInfoInRepository(info);
 

@@ -109,6 +109,11 @@ namespace Zenritro.ZENLELIX.Tests.Server
             BatchStream stream = client.DownloadBatch2(listed.TestCampaignContainerId, SchoolLogin, passwordHash);
             Batch.BatchXmlHeader header = Batch.GetBatchHeader(stream.FilePath);
             Assert.Equal(listed.BatchId, header.Id);
+            // a batch whose test sets stand on lines of their own, into a campaign folder with an empty resource file
+            File.WriteAllText(stream.FilePath, File.ReadAllText(stream.FilePath).Replace("</TestSet><TestSet", "</TestSet>\n<TestSet"));
+            string campaignFolder = Path.Combine(AppContext.Current.RepositoryPath, DataGenerator.CampaignId.ToString(CultureInfo.InvariantCulture));
+            Directory.CreateDirectory(campaignFolder);
+            File.WriteAllText(Path.Combine(campaignFolder, Consts.Resource30FileName), "");
             var manager = TestSetManagerFactory.Factory().CreateTestSetManager();
             var result = new BatchResult(BatchType.Tests);
             // the pupils' test sets and the trial test
@@ -119,7 +124,7 @@ namespace Zenritro.ZENLELIX.Tests.Server
             TestSet testSet = manager.LoadTestSetFromRepository(Assert.Single(manager.FindTestSetsInRepository(pupil[0])), pupil[1]);
             Assert.Equal(pupil[2], testSet.Student.LastName);
             Assert.Equal(_server.Url, testSet.MainTest.ServiceUrl1);
-            using (var resources = new FileStream(Path.Combine(AppContext.Current.RepositoryPath, DataGenerator.CampaignId.ToString(CultureInfo.InvariantCulture), Consts.Resource30FileName), FileMode.Open, FileAccess.Read))
+            using (var resources = new FileStream(Path.Combine(campaignFolder, Consts.Resource30FileName), FileMode.Open, FileAccess.Read))
             {
                 testSet.AssignResources(ResourceList.FromFileLazy(resources, testSet.ResourcesPassword, testSet.GetResourceIdList()), "missing {0}");
             }

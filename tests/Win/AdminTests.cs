@@ -119,6 +119,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
             string tutorial = Path.Combine(_temp, "Tutorial.lopc");
             File.Copy(Path.Combine(_server.DataFolder, TestServiceStandIn.BatchesFolder, "13.xml"), tutorial);
             string exported = Path.Combine(_temp, "ExportedTests.zip");
+            string firstTests = Path.Combine(_temp, "FirstTests.lotc");
             string tests = Path.Combine(_temp, "Tests.lotc");
 
             AdminDriver.Run(d =>
@@ -129,12 +130,16 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 d.TakeOfferedBatch = true;
                 d.Click("btnCachingBatch_Click");
                 var grid = d.Find<DataGridView>("dataGridView1");
-                d.Select(grid, row => AdminDriver.Key(row) != DataGenerator.TutorialTestKey);
+                // the campaign in two archives, imported together in place of the tests there (the box to delete them is checked)
+                d.Select(grid, row => AdminDriver.Key(row) == CampaignKeys[0]);
+                d.Call("ExportTests", _temp);
+                File.Move(exported, firstTests);
+                d.Select(grid, row => AdminDriver.Key(row) != DataGenerator.TutorialTestKey && AdminDriver.Key(row) != CampaignKeys[0]);
                 d.Call("ExportTests", _temp);
                 File.Move(exported, tests);
 
                 Directory.Delete(AppContext.Current.RepositoryPath, true);
-                d.Call("ImportTests", new object[] { new[] { tests } });
+                d.Call("ImportTests", new object[] { new[] { firstTests, tests } });
                 Assert.Equal(CampaignKeys, Keys(grid));
             });
 

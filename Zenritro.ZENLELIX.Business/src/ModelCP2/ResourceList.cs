@@ -139,7 +139,7 @@ namespace Zenritro.ZENLELIX.Business.ModelCP2
             if (File.Exists(targetFileName) )
             {
                 targetStream = new FileStream(targetFileName, FileMode.Open);
-                targetResources = ResourceList.FromFileLazy(targetStream, null, null);
+                targetResources = ResourceList.FromFileLazy(targetStream, null, null) ?? new ResourceList();
             }
             else
             {

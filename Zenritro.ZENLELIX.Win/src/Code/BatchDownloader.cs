@@ -273,7 +273,7 @@ namespace Zenritro.ZENLELIX.Win.Code
             {
             }
 
-            while (reader.Name == TestSet.ClassName)
+            while (reader.MoveToContent() == XmlNodeType.Element && reader.Name == TestSet.ClassName)
             {
                 try
                 {

@@ -26,7 +26,7 @@ namespace Zenritro.ZENLELIX.Business.Service.TestSetManager
 		private readonly ITestSetNamingProvider _deliveryNamer = TestSetManagerFactory.Factory().CreateTestSetNamingProvider(NamingLocationEnum.Delivery);
 
 		private readonly Regex regex1 = new Regex("\t*Id\t*=\t*\"([^\"]+)\"");
-		private readonly Regex regex2 = new Regex("\t*Name\t*=\t*\"([^\"]+)\"");
+		private readonly Regex regex2 = new Regex("\t*Name\t*=\t*\"([^\"]*)\"");
 		private readonly Regex regex3 = new Regex("\t*Type\t*=\t*\"([^\"]+)\"");
 
 		private readonly Regex regex4 = new Regex("\t*DateGenerated\t*=\t*\"([^\"]+)\"");
