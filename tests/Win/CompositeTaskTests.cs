@@ -112,6 +112,7 @@ namespace Zenritro.ZENLELIX.Tests.Win
                 // the pool holds the free answer, the earlier answer stands in its question's row
                 Assert.StartsWith("<!DOCTYPE html><html", html);
                 Assert.Contains("<table>", html);
+                Assert.Contains("word-wrap:break-word;", html);
                 Assert.True(html.IndexOf("Meow") < html.IndexOf("Dog"));
                 Assert.True(html.IndexOf("Dog") < html.IndexOf("Woof") && html.IndexOf("Woof") < html.IndexOf("Cat"));
 

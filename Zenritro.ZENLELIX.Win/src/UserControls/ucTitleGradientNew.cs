@@ -91,7 +91,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
             InitializeComponent();
             
             //listen the finished load event
-            wbInfo.DocumentCompleted += DocumentReady;
+            wbInfo.DocumentCompleted += (sender, e) => { if (DocumentReady != null) DocumentReady(sender, e); };
             wbInfo.DocumentCompleted += wbInfo_DocumentReady;
         }
 
@@ -123,7 +123,7 @@ namespace Zenritro.ZENLELIX.Win.UserControls
         /// </summary>
         public string Description
         {
-            get { return wbInfo.Text;}
+            get { return cachedDescription;}
             set
             {
 

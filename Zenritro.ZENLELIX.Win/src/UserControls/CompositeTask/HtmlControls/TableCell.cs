@@ -59,12 +59,12 @@ namespace Zenritro.ZENLELIX.Win.UserControls.CompositeTask.HtmlControls
 
 			if (_fixMaxWidth)
 			{
-				style += "word-wrap:break-word";
+				style += "word-wrap:break-word;";
 			}
 
 			if (!String.IsNullOrEmpty(_strAditionalStyle))
 			{
-				style += _strAditionalStyle;
+				style += _strAditionalStyle + ";";
 			}
 
 			return style;
