@@ -166,11 +166,11 @@ namespace Zenritro.ZENLELIX.Business.Model
             element.AddAttribute(xmlDocument, "campaign", Campaign.Name);
             element.AddAttribute(xmlDocument, "firstname", Student.FirstName);
             element.AddAttribute(xmlDocument, "lastname", Student.LastName);
-            element.AddAttribute(xmlDocument, "city", Student.Address.City);
-            element.AddAttribute(xmlDocument, "street", Student.Address.Street);
-            element.AddAttribute(xmlDocument, "zip", Student.Address.Zip);
-            element.AddAttribute(xmlDocument, "number", Student.Address.Number);
-            element.AddAttribute(xmlDocument, "additionalNo", Student.Address.AdditionalNo);
+            element.AddAttribute(xmlDocument, "city", StudentAddress.City);
+            element.AddAttribute(xmlDocument, "street", StudentAddress.Street);
+            element.AddAttribute(xmlDocument, "zip", StudentAddress.Zip);
+            element.AddAttribute(xmlDocument, "number", StudentAddress.Number);
+            element.AddAttribute(xmlDocument, "additionalNo", StudentAddress.AdditionalNo);
             
             // Testsitzungsdaten in den Testset-Header
             element.AddAttribute(xmlDocument, "schoolyear", SchoolYear);
